@@ -304,7 +304,7 @@ namespace SoftwareAssessment
                 int currAppUndoScopeID = Application.VisioApp.BeginUndoScope(masterName + " Diagram");
                 // Begin and end of the undo scope are paired, so all pages of one diagram undo as
                 // a single step. The early returns below leave before EndUndoScope.
-                Document currAppDoc = currDoc;
+                Microsoft.Office.Interop.Visio.Document currAppDoc = currDoc;
 
                 //Get the masters required for drawing the shapes.
                 //NOTE: In case the stencil or the master was not found a message is shown
@@ -546,7 +546,7 @@ namespace SoftwareAssessment
             try
             {
                 //XY positions are already determined, no need to fill again
-                if (xyArray != null && xyArray.Length == shapeCount)
+                if (xyArray != null && xyArray.Length == shapeCount * 2)
                 {
                     return;
                 }

@@ -160,7 +160,8 @@ namespace SoftwareAssessment.UtilityManager
 		public enum DataOption 
 		{
 			Wmi,
-			OperationsManager
+			OperationsManager,
+			None = Wmi, UseWMI = Wmi
 		};
 
 		public enum InputDataOption 
@@ -170,7 +171,8 @@ namespace SoftwareAssessment.UtilityManager
 			/// </summary>
 			Template,
 			Excel,
-			ImportExcel
+			ImportExcel,
+			WmiQueryServices, QueryBase, ExistingExcelFile = WmiQueryServices, InputData = QueryBase, ExistingVisioFile = Excel
 		};
 
 		//static variables for dialogue result
@@ -236,7 +238,9 @@ namespace SoftwareAssessment.UtilityManager
 
 		private static InputDataOption _ipOption = InputDataOption.Excel;
 
-		public enum ThreadStop {Abort, Cancel, Complete};
+		public enum ThreadStop {Abort, Cancel, Complete, DiagramGenerationEnded = Complete, ThereWereExceptions};
+
+		public enum Score {MeetsRecommended = 1, MeetsMinimum, MeetsBelowMinimum};
 
 		//ArrayList for WMI... Space to get Network Names
 		private static ArrayList _arrayNetworkNames = null;
