@@ -106,9 +106,12 @@ namespace System.Management
                 if (condition != null && !condition.Evaluate(values))
                     continue;
                 List<PropertyData> selected = new List<PropertyData>();
-                foreach (KeyValuePair<string, object> pair in values)
-                    if (columns.Contains("*") || columns.Exists(c => string.Compare(c, pair.Key, StringComparison.OrdinalIgnoreCase) == 0))
-                        selected.Add(new PropertyData(pair.Key, pair.Value));
+                foreach (string column in columns.Contains("*") ? new List<string>(values.Keys) : columns)
+                {
+                    object value;
+                    values.TryGetValue(column, out value);
+                    selected.Add(new PropertyData(column, value));
+                }
                 result.Add(new ManagementObject(selected));
             }
             return new ManagementObjectCollection(result);

@@ -1,0 +1,71 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using SoftwareAssessment.UIManager;
+using SoftwareAssessment.UtilityManager;
+using Xunit;
+using Visio = Microsoft.Office.Interop.Visio;
+
+namespace SoftwareAssessmentTests
+{
+    public class ImportTests
+    {
+        /// <summary>What the wizard sets on Finish for option 1 with these machines and credentials.</summary>
+        internal static DialogResult WizardFinished(Form form, params string[] machines)
+        {
+            if (!(form is BaseWizardForm)) return DialogResult.OK;
+            Global.IPOption = Global.InputDataOption.ExistingExcelFile;
+            Global.ArrayNetworkNames = new ArrayList(machines);
+            Global.DTOption = Global.DataOption.None;
+            Global.WindowsAuthentication = false;
+            Global.UserCredentials = true;
+            Global.UserName = "admin";
+            Global.Password = "secret";
+            return DialogResult.OK;
+        }
+
+        internal static List<string> Status(SoftwareAssessment.Document document)
+        {
+            ListBox list = (ListBox)document.StatusWindow.FormToShow.Controls[0];
+            return list.Items.Cast<string>().ToList();
+        }
+
+        internal static Visio.Shape Machine(Visio.Page page, string networkName)
+        {
+            return page.Shapes.Cast<Visio.Shape>().FirstOrDefault(s => s.get_CellExistsU("Prop.NetworkName", 0) != 0
+                && s.get_CellsU("Prop.NetworkName").get_ResultStrU(0) == networkName);
+        }
+
+        [Fact]
+        public void ImportDataFromTheMenuDrawsServersAndClientsLinkedToTheirRows()
+        {
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing = visio.NewDrawing();
+                SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                visio.Dialogs.Answer = form => WizardFinished(form, "SRV-APP01", "PC-SALES01", "GHOST", "SRV-DB02", "PC-DEV02");
+
+                visio.Click(drawing, "Import Data");
+                VisioSession.Pump(() => Status(document).Any(line => line.Contains("Completed")));
+
+                Assert.Equal(new[] { "Server1", "Client1" }, drawing.Pages.Cast<Visio.Page>().Select(p => p.NameU));
+                Assert.Equal(new[] { "SRV-APP01", "SRV-DB02" }, drawing.Pages[1].Shapes.Cast<Visio.Shape>().Where(s => s.Master != null && s.Master.NameU == "Server").Select(s => s.get_CellsU("Prop.NetworkName").get_ResultStrU(0)));
+                Visio.Shape server = Machine(drawing.Pages[1], "SRV-APP01");
+                Assert.Equal("192.0.2.11", server.get_CellsU("Prop.IPAddress").get_ResultStrU(0));
+                Assert.Equal("Microsoft Windows Server 2003 Enterprise Edition", server.get_CellsU("Prop.OperatingSystem").get_ResultStrU(0));
+                Assert.Equal("100", server.get_CellsU("Prop._VisDM_Free_Disk_Spacein_GB").get_ResultStrU(0));
+                Assert.Equal("Microsoft SQL Server 2005", server.get_CellsU("Prop.DatabaseServer").get_ResultStrU(0));
+                Assert.Equal("Microsoft Office Professional 2007", server.get_CellsU("Prop.OfficeSuite").get_ResultStrU(0));
+                Assert.Equal(3, drawing.Pages[2].Shapes.Cast<Visio.Shape>().Count(s => s.Master != null && s.Master.NameU == "Client"));
+                Assert.Equal("N.A", Machine(drawing.Pages[2], "GHOST").get_CellsU("Prop.OperatingSystem").get_ResultStrU(0));
+                Assert.Equal(2, drawing.DataRecordsets.Count);
+                List<string> status = Status(document);
+                Assert.Contains("Failed to create the health snapshot.", status);
+                Assert.Equal("{0} diagram Completed", status.Last());
+                Assert.False(document.DiagramGenerationOn);
+            }
+        }
+    }
+}
