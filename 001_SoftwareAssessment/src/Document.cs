@@ -981,6 +981,9 @@ namespace SoftwareAssessment
                     {
                         if (this._diagramThread != null)
                         {
+                            // Cleared before the abort, so that the aborted thread's own end does
+                            // not report the generation as completed.
+                            this._diagramGenerationOn = false;
                             this._diagramThread.Abort();
                             this._diagramThread = null;
                         }

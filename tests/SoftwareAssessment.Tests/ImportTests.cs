@@ -67,5 +67,75 @@ namespace SoftwareAssessmentTests
                 Assert.False(document.DiagramGenerationOn);
             }
         }
+
+        [Fact]
+        public void ThirtyOneMachinesFillTwoPagesOfThirtyAndOne()
+        {
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing = visio.NewDrawing();
+                SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                visio.Dialogs.Answer = form => WizardFinished(form, Enumerable.Range(1, 31).Select(i => "OFFLINE-" + i).ToArray());
+
+                visio.Click(drawing, "Import Data");
+                VisioSession.Pump(() => Status(document).Any(line => line.Contains("Completed")));
+
+                Assert.Equal(new[] { "Client1", "Client2" }, drawing.Pages.Cast<Visio.Page>().Select(p => p.NameU));
+                Assert.Equal(new[] { 30, 1 }, drawing.Pages.Cast<Visio.Page>().Select(p => p.Shapes.Cast<Visio.Shape>().Count(s => s.Master != null && s.Master.NameU == "Client")));
+                Visio.Page first = drawing.Pages[1];
+                Assert.Equal(1, first.Shapes.Cast<Visio.Shape>().Count(s => s.Master != null && s.Master.NameU == "Ethernet"));
+                Assert.Equal(30 + 6, first.Shapes.Cast<Visio.Shape>().Count(s => s.Master != null && s.Master.NameU == "Dynamic connector"));
+                Assert.Equal("Software Assessment - IP Information", first.Shapes.Cast<Visio.Shape>().Single(s => s.Master == null).Text);
+                Assert.Equal(31, Status(document).Count(line => line == "Failed to create the health snapshot."));
+            }
+        }
+
+        [Fact]
+        public void CancelStopsTheGeneration()
+        {
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing = visio.NewDrawing();
+                SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                visio.Dialogs.Answer = form => WizardFinished(form, Enumerable.Range(1, 200).Select(i => "OFFLINE-" + i).ToArray());
+                Button cancel = ((SoftwareAssessment.VisioManager.FormStatus)document.StatusWindow.FormToShow).ButtonCancel;
+
+                visio.Click(drawing, "Import Data");
+                VisioSession.Pump(() => cancel.Enabled && Status(document).Any(line => line.StartsWith("Software Assessment Health")));
+                cancel.PerformClick();
+                VisioSession.Pump(() => false, 500);
+
+                Assert.Contains("Generate diagram was cancelled by user.", Status(document));
+                Assert.DoesNotContain("{0} diagram Completed", Status(document));
+                Assert.False(document.DiagramGenerationOn);
+                Assert.False(cancel.Enabled);
+                Assert.True(Status(document).Count(line => line.StartsWith("Software Assessment Health")) < 200);
+                Assert.Equal(0, drawing.DataRecordsets.Count);
+            }
+        }
+
+        [Fact]
+        public void FailureOfTheExcelRouteEndsWithTheAbortMessage()
+        {
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing = visio.NewDrawing();
+                SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                visio.Dialogs.Answer = form =>
+                {
+                    if (!(form is BaseWizardForm)) return DialogResult.OK;
+                    Global.IPOption = Global.InputDataOption.ExistingVisioFile;
+                    Global.ExcelConnString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=machines.xlsx";
+                    return DialogResult.OK;
+                };
+
+                visio.Click(drawing, "Import Data");
+                VisioSession.Pump(() => Status(document).Any(line => line.StartsWith("Failed to generate")));
+
+                Assert.Equal("Failed to generate diagram. Some resources have been deleted.", Status(document).Last());
+                Assert.Contains("Software Assessment Exception Message", visio.Dialogs.All);
+                Assert.False(document.DiagramGenerationOn);
+            }
+        }
     }
 }
