@@ -49,7 +49,7 @@ namespace VisioHost
         {
             this.visio = visio;
             Text = "Visio (stand-in)";
-            ClientSize = new Size(1280, 760);
+            ClientSize = new Size(1280, 860);
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34 };
             AddButton(buttons, "Drop Server", delegate { Drop(SoftwareAssessment.UtilityManager.Global.ServerMasterName); });
             AddButton(buttons, "Drop Client", delegate { Drop(SoftwareAssessment.UtilityManager.Global.ClientMasterName); });
@@ -183,14 +183,18 @@ namespace VisioHost
             List<Visio.Window> windows = new List<Visio.Window>();
             foreach (Visio.Window w in visio.Windows)
                 foreach (Visio.Window child in w.Windows)
-                    if (child.WindowHandle32 != 0 && Control.FromHandle(new IntPtr(child.WindowHandle32)) != null) windows.Add(child);
+                {
+                    Control content = Control.FromHandle(new IntPtr(child.WindowHandle32));
+                    if (content != null && content.Controls.Count > 0) windows.Add(child);
+                }
             foreach (Visio.Window w in new List<Visio.Window>(shownPanes.Keys))
                 if (!windows.Contains(w)) { panes.Controls.Remove(shownPanes[w]); shownPanes.Remove(w); }
             foreach (Visio.Window w in windows)
             {
                 if (!shownPanes.ContainsKey(w))
                 {
-                    GroupBox box = new GroupBox { Width = 390, Height = w.Caption == SoftwareAssessment.UtilityManager.Global.GetResourceString("FindUpdateWindow_Caption") ? 470 : 220 };
+                    Form form = (Form)Control.FromHandle(new IntPtr(w.WindowHandle32)).Controls[0];
+                    GroupBox box = new GroupBox { Width = 390, Height = form is SoftwareAssessment.VisioManager.FormStatus ? 140 : form is SoftwareAssessment.FormFindBy ? 470 : 210 };
                     Control content = Control.FromHandle(new IntPtr(w.WindowHandle32));
                     box.Controls.Add(content);
                     panes.Controls.Add(box);
