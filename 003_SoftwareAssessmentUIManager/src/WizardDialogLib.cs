@@ -24,7 +24,7 @@ namespace SoftwareAssessment.WizardDialogLib
 	/// </summary>
 	public class WizardForm : Form
 	{
-		private readonly Panel buttonPanel = new Panel();
+		private readonly FlowLayoutPanel buttonPanel = new FlowLayoutPanel();
 		private readonly Button backButton = new Button();
 		private readonly Button nextButton = new Button();
 		private readonly Button finishButton = new Button();
@@ -35,17 +35,18 @@ namespace SoftwareAssessment.WizardDialogLib
 		{
 			buttonPanel.Dock = DockStyle.Bottom;
 			buttonPanel.Height = 44;
+			buttonPanel.FlowDirection = FlowDirection.RightToLeft;
+			buttonPanel.Padding = new Padding(0, 8, 8, 0);
 			backButton.Text = "< &Back";
 			nextButton.Text = "&Next >";
 			finishButton.Text = "&Finish";
 			cancelButton.Text = "Cancel";
-			Button[] buttons = { backButton, nextButton, finishButton, cancelButton };
-			for (int i = 0; i < buttons.Length; i++)
+			Button[] buttons = { cancelButton, finishButton, nextButton, backButton };
+			foreach (Button button in buttons)
 			{
-				buttons[i].Size = new Size(75, 23);
-				buttons[i].Location = new Point(90 + i * 82 + (i == 3 ? 8 : 0), 11);
-				buttons[i].Anchor = AnchorStyles.Top | AnchorStyles.Right;
+				button.Size = new Size(75, 23);
 			}
+			cancelButton.Margin = new Padding(11, 3, 3, 3);
 			buttonPanel.Controls.AddRange(buttons);
 			Controls.Add(buttonPanel);
 			backButton.Click += delegate { Navigate(activePage.RunWizardBack()); };
@@ -88,6 +89,7 @@ namespace SoftwareAssessment.WizardDialogLib
 			{
 				page.Location = new Point(0, 0);
 				page.Size = new Size(ClientSize.Width, ClientSize.Height - buttonPanel.Height);
+				page.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 				page.Visible = false;
 			}
 			if (pages.Count > 0)
@@ -195,8 +197,9 @@ namespace SoftwareAssessment.WizardDialogLib
 			TitleLabel = new Label
 			{
 				Location = new Point(154, 13),
-				Size = new Size(330, 40),
-				Font = new Font("Microsoft Sans Serif", 11F, FontStyle.Bold)
+				Size = new Size(330, 52),
+				Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right,
+				Font = new Font("Microsoft Sans Serif", 10F, FontStyle.Bold)
 			};
 			Controls.Add(TitleLabel);
 			Controls.Add(WatermarkPicture);
