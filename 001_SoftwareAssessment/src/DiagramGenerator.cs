@@ -546,7 +546,7 @@ namespace SoftwareAssessment
             try
             {
                 //XY positions are already determined, no need to fill again
-                if (xyArray != null && xyArray.Length == shapeCount * 2)
+                if (xyArray != null && xyArray.Length == shapeCount)
                 {
                     return;
                 }
