@@ -1,5 +1,3 @@
-using SoftwareAssessment.UtilityManager;
-
 namespace SoftwareAssessment
 {
     public partial class Application

@@ -1,5 +1,3 @@
-using Microsoft.Office.Interop.Visio;
-
 namespace SoftwareAssessment
 {
     internal partial class DiagramGenerator

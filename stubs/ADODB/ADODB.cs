@@ -146,7 +146,7 @@ namespace ADODB
         public int Count { get { return list.Count; } }
         public Field this[object Index]
         {
-            get { return Index is string ? list.Find(f => f.Name == (string)Index) : list[Convert.ToInt32(Index, CultureInfo.InvariantCulture)]; }
+            get { return list[Convert.ToInt32(Index, CultureInfo.InvariantCulture)]; }
         }
 
         public void Append(string Name, DataTypeEnum Type, int DefinedSize, FieldAttributeEnum Attrib, object FieldValue)

@@ -140,8 +140,6 @@ namespace Microsoft.Office.Interop.Visio
 
         public Document AddEx(string FileName, VisMeasurementSystem MeasurementSystem, int Flags, int LangID) { return Create(FileName); }
 
-        public Document Open(string FileName) { return OpenEx(FileName, 0); }
-
         public Document OpenEx(string FileName, short Flags)
         {
             if (!File.Exists(FileName)) throw new COMException("File not found.");
@@ -443,7 +441,6 @@ namespace Microsoft.Office.Interop.Visio
         internal readonly List<Shape> Items = new List<Shape>();
 
         public int Count { get { return Items.Count; } }
-        public Shape this[object Index] { get { return Index is string ? get_ItemU(Index) : Items[Convert.ToInt32(Index, CultureInfo.InvariantCulture) - 1]; } }
         public IEnumerator GetEnumerator() { return new List<Shape>(Items).GetEnumerator(); }
 
         public Shape get_ItemU(object NameUIndex)
@@ -485,7 +482,6 @@ namespace Microsoft.Office.Interop.Visio
 
         public int ID { get; private set; }
         public string NameU { get; set; }
-        public string Name { get { return NameU; } }
         public Document Document { get; private set; }
         public Page ContainingPage { get; private set; }
         public Master Master { get; private set; }
@@ -499,10 +495,8 @@ namespace Microsoft.Office.Interop.Visio
         public SrcIndexer CellsSRC { get { return new SrcIndexer(this); } }
 
         public Cell get_CellsU(string localeIndependentCellName) { return Find(localeIndependentCellName, true); }
-        public Cell get_Cells(string localeSpecificCellName) { return Find(localeSpecificCellName, true); }
         public short get_CellExistsU(string localeIndependentCellName, short fExistsLocally) { return (short)(Find(localeIndependentCellName, false) != null ? -1 : 0); }
         public short get_CellExists(string localeSpecificCellName, short fExistsLocally) { return get_CellExistsU(localeSpecificCellName, fExistsLocally); }
-        public Cell get_CellsSRC(short Section, short Row, short Column) { return CellsSRC[Section, Row, Column]; }
 
         public short get_SectionExists(short Section, short fExistsLocally)
         {
@@ -566,10 +560,9 @@ namespace Microsoft.Office.Interop.Visio
 
         internal Cell Src(short section, short row, short column)
         {
-            List<SheetRow> inSection = Rows.FindAll(r => r.Section == section);
             if (section == (short)VisSectionIndices.visSectionObject)
                 return Find(string.Format(CultureInfo.InvariantCulture, "SRC.{0}.{1}", row, column), true);
-            return inSection[row].Cell(this, column.ToString(CultureInfo.InvariantCulture));
+            return Rows.FindAll(r => r.Section == section)[row].Cell(this, column.ToString(CultureInfo.InvariantCulture));
         }
 
         internal void CopyFrom(Master master)
@@ -996,42 +989,89 @@ namespace Microsoft.Office.Interop.Visio
         public void UpdateUI() { }
     }
 
-    public class MenuSets
+    /// <summary>The menu sets or toolbar sets of a UIObject, found by set ID.</summary>
+    public class UISets<TSet> where TSet : UISet
     {
-        internal readonly List<MenuSet> Items = new List<MenuSet>();
-        internal MenuSet Set(int id)
+        internal readonly List<TSet> Items = new List<TSet>();
+        private readonly Func<int, TSet> create;
+
+        internal UISets(Func<int, TSet> create) { this.create = create; }
+
+        internal TSet Set(int id)
         {
-            MenuSet set = Items.Find(s => s.SetID == id);
-            if (set == null) Items.Add(set = new MenuSet(id));
+            TSet set = Items.Find(s => s.SetID == id);
+            if (set == null) Items.Add(set = create(id));
             return set;
         }
-        public MenuSet get_ItemAtID(int lID)
+
+        public TSet get_ItemAtID(int lID)
         {
-            MenuSet set = Items.Find(s => s.SetID == lID);
-            if (set == null) throw new COMException("Invalid menu set.");
+            TSet set = Items.Find(s => s.SetID == lID);
+            if (set == null) throw new COMException("Invalid UI set.");
             return set;
         }
     }
 
-    public class MenuSet
+    public class UISet
     {
-        internal MenuSet(int id) { SetID = id; Menus = new Menus(); }
+        internal UISet(int id) { SetID = id; }
         public int SetID { get; private set; }
+    }
+
+    /// <summary>An ordered collection of menus, toolbars or their items.</summary>
+    public class UIList<T> : IEnumerable
+    {
+        internal readonly List<T> Items = new List<T>();
+        private readonly Func<UIList<T>, T> create;
+
+        internal UIList(Func<UIList<T>, T> create) { this.create = create; }
+
+        public int Count { get { return Items.Count; } }
+        public T this[int Index] { get { return Items[Index]; } }
+        public IEnumerator GetEnumerator() { return new List<T>(Items).GetEnumerator(); }
+
+        internal T Insert(int index)
+        {
+            T item = create(this);
+            Items.Insert(Math.Max(0, Math.Min(index, Items.Count)), item);
+            return item;
+        }
+    }
+
+    /// <summary>What a menu item and a toolbar item have in common.</summary>
+    public class UIItem
+    {
+        internal UIItem() { Enabled = true; }
+        public string Caption { get; set; }
+        public string AddOnName { get; set; }
+        public string AddOnArgs { get; set; }
+        public short State { get; set; }
+        public bool Enabled { get; set; }
+        public bool BeginGroup { get; set; }
+        public short FaceID { get; set; }
+
+        internal void CopyPropertiesTo(UIItem to)
+        {
+            to.Caption = Caption; to.AddOnName = AddOnName; to.AddOnArgs = AddOnArgs; to.State = State;
+            to.Enabled = Enabled; to.BeginGroup = BeginGroup; to.FaceID = FaceID;
+        }
+    }
+
+    public class MenuSets : UISets<MenuSet>
+    {
+        internal MenuSets() : base(id => new MenuSet(id)) { }
+    }
+
+    public class MenuSet : UISet
+    {
+        internal MenuSet(int id) : base(id) { Menus = new Menus(); }
         public Menus Menus { get; private set; }
     }
 
-    public class Menus : IEnumerable
+    public class Menus : UIList<Menu>
     {
-        internal readonly List<Menu> Items = new List<Menu>();
-        public int Count { get { return Items.Count; } }
-        public Menu this[int Index] { get { return Items[Index]; } }
-        public IEnumerator GetEnumerator() { return new List<Menu>(Items).GetEnumerator(); }
-        public Menu AddAt(int lIndex)
-        {
-            Menu menu = new Menu(this);
-            Items.Insert(Math.Max(0, Math.Min(lIndex, Items.Count)), menu);
-            return menu;
-        }
+        internal Menus() : base(list => new Menu((Menus)list)) { }
+        public Menu AddAt(int lIndex) { return Insert(lIndex); }
     }
 
     public class Menu
@@ -1043,76 +1083,39 @@ namespace Microsoft.Office.Interop.Visio
         public void Delete() { owner.Items.Remove(this); }
     }
 
-    public class MenuItems : IEnumerable
+    public class MenuItems : UIList<MenuItem>
     {
-        internal readonly List<MenuItem> Items = new List<MenuItem>();
-        public int Count { get { return Items.Count; } }
-        public MenuItem this[int Index] { get { return Items[Index]; } }
-        public IEnumerator GetEnumerator() { return new List<MenuItem>(Items).GetEnumerator(); }
-        public MenuItem Add()
-        {
-            MenuItem item = new MenuItem();
-            Items.Add(item);
-            return item;
-        }
+        internal MenuItems() : base(list => new MenuItem()) { }
+        public MenuItem Add() { return Insert(Count); }
     }
 
-    public class MenuItem
+    public class MenuItem : UIItem
     {
-        internal MenuItem() { MenuItems = new MenuItems(); Enabled = true; }
-        public string Caption { get; set; }
-        public string AddOnName { get; set; }
-        public string AddOnArgs { get; set; }
-        public short State { get; set; }
-        public bool Enabled { get; set; }
-        public bool BeginGroup { get; set; }
-        public short FaceID { get; set; }
+        internal MenuItem() { MenuItems = new MenuItems(); }
         public MenuItems MenuItems { get; private set; }
 
         internal void CopyTo(MenuItem to)
         {
-            to.Caption = Caption; to.AddOnName = AddOnName; to.AddOnArgs = AddOnArgs; to.State = State;
-            to.Enabled = Enabled; to.BeginGroup = BeginGroup; to.FaceID = FaceID;
+            CopyPropertiesTo(to);
             foreach (MenuItem child in MenuItems.Items) child.CopyTo(to.MenuItems.Add());
         }
     }
 
-    public class ToolbarSets
+    public class ToolbarSets : UISets<ToolbarSet>
     {
-        internal readonly List<ToolbarSet> Items = new List<ToolbarSet>();
-        internal ToolbarSet Set(int id)
-        {
-            ToolbarSet set = Items.Find(s => s.SetID == id);
-            if (set == null) Items.Add(set = new ToolbarSet(id));
-            return set;
-        }
-        public ToolbarSet get_ItemAtID(int lID)
-        {
-            ToolbarSet set = Items.Find(s => s.SetID == lID);
-            if (set == null) throw new COMException("Invalid toolbar set.");
-            return set;
-        }
+        internal ToolbarSets() : base(id => new ToolbarSet(id)) { }
     }
 
-    public class ToolbarSet
+    public class ToolbarSet : UISet
     {
-        internal ToolbarSet(int id) { SetID = id; Toolbars = new Toolbars(); }
-        public int SetID { get; private set; }
+        internal ToolbarSet(int id) : base(id) { Toolbars = new Toolbars(); }
         public Toolbars Toolbars { get; private set; }
     }
 
-    public class Toolbars : IEnumerable
+    public class Toolbars : UIList<Toolbar>
     {
-        internal readonly List<Toolbar> Items = new List<Toolbar>();
-        public int Count { get { return Items.Count; } }
-        public Toolbar this[int Index] { get { return Items[Index]; } }
-        public IEnumerator GetEnumerator() { return new List<Toolbar>(Items).GetEnumerator(); }
-        public Toolbar AddAt(int lIndex)
-        {
-            Toolbar bar = new Toolbar(this);
-            Items.Insert(Math.Max(0, Math.Min(lIndex, Items.Count)), bar);
-            return bar;
-        }
+        internal Toolbars() : base(list => new Toolbar((Toolbars)list)) { }
+        public Toolbar AddAt(int lIndex) { return Insert(lIndex); }
     }
 
     public class Toolbar
@@ -1124,36 +1127,20 @@ namespace Microsoft.Office.Interop.Visio
         public void Delete() { owner.Items.Remove(this); }
     }
 
-    public class ToolbarItems : IEnumerable
+    public class ToolbarItems : UIList<ToolbarItem>
     {
-        internal readonly List<ToolbarItem> Items = new List<ToolbarItem>();
-        public int Count { get { return Items.Count; } }
-        public ToolbarItem this[int Index] { get { return Items[Index]; } }
-        public IEnumerator GetEnumerator() { return new List<ToolbarItem>(Items).GetEnumerator(); }
-        public ToolbarItem Add()
-        {
-            ToolbarItem item = new ToolbarItem();
-            Items.Add(item);
-            return item;
-        }
+        internal ToolbarItems() : base(list => new ToolbarItem()) { }
+        public ToolbarItem Add() { return Insert(Count); }
     }
 
-    public class ToolbarItem
+    public class ToolbarItem : UIItem
     {
-        internal ToolbarItem() { ToolbarItems = new ToolbarItems(); Enabled = true; }
-        public string Caption { get; set; }
-        public string AddOnName { get; set; }
-        public string AddOnArgs { get; set; }
-        public short State { get; set; }
-        public bool Enabled { get; set; }
-        public bool BeginGroup { get; set; }
-        public short FaceID { get; set; }
+        internal ToolbarItem() { ToolbarItems = new ToolbarItems(); }
         public ToolbarItems ToolbarItems { get; private set; }
 
         internal void CopyTo(ToolbarItem to)
         {
-            to.Caption = Caption; to.AddOnName = AddOnName; to.AddOnArgs = AddOnArgs; to.State = State;
-            to.Enabled = Enabled; to.BeginGroup = BeginGroup; to.FaceID = FaceID;
+            CopyPropertiesTo(to);
             foreach (ToolbarItem child in ToolbarItems.Items) child.CopyTo(to.ToolbarItems.Add());
         }
     }
