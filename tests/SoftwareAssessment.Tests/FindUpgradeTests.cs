@@ -108,7 +108,7 @@ namespace SoftwareAssessmentTests
                 Assert.Contains(">SQL Server 2008 R2</td>", report);
                 Assert.Contains(">Free Disk Space is less than the Recommended requirements.</td>", report);
                 Assert.Contains(">Use 4 GB of memory or more.<p>Keep the data files on a disk of their own.</p><p></p></td>", report);
-                Assert.DoesNotContain("||Details_FreeSpace||", report);
+                Assert.DoesNotContain("||", report);
                 Assert.False(Control<Label>(document.ReportWindow.FormToShow, "reportLabel").Visible);
 
                 visio.App.ActiveWindow.Select(app, (short)Visio.VisSelectArgs.visSelect);
