@@ -1,7 +1,9 @@
 // Stand-in for Microsoft.Office.Interop.Visio: a plain object model of Visio (documents, pages,
 // shapes and their ShapeSheet cells, windows, menus and toolbars, data recordsets) with no formula
 // engine and no drawing. Formulas are stored as written; ResultStrU gives a formula without its
-// outer quotes. Events are raised synchronously where Visio raises them. Documents are read and
+// outer quotes. Events are raised synchronously where Visio raises them. As in Visio, a call from
+// another thread (the add-in's diagram thread) runs on Visio's own thread, the one that made the
+// Application, one call at a time, and raises its events there. Documents are read and
 // written in this stand-in's own small XML format (document sheet and masters), not in Visio's.
 // Only the members that the add-in and the stand-in host call.
 using System;
@@ -9,6 +11,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -57,11 +60,13 @@ namespace Microsoft.Office.Interop.Visio
         private int nextDocumentId = 1, nextDrawing = 1, nextUndoScope = 1, nextMarker = 1;
         private string customToolbarsFile = string.Empty;
         private readonly Master connectorTool = new Master("Dynamic connector");
+        private readonly Control visioThread = new Control();
 
         public Application()
         {
             Documents = new Documents(this);
             Windows = new Windows(this, null);
+            IntPtr handle = visioThread.Handle;
         }
 
         public event EApplication_DocumentCreatedEventHandler DocumentCreated;
@@ -90,8 +95,21 @@ namespace Microsoft.Office.Interop.Visio
         /// <summary>What Visio does for a menu or toolbar item whose AddOnName is QueueMarkerEvent.</summary>
         public void QueueMarkerEvent(string ContextString)
         {
-            if (MarkerEvent != null) MarkerEvent(this, nextMarker++, ContextString);
+            Call(this, () => { if (MarkerEvent != null) MarkerEvent(this, nextMarker++, ContextString); });
         }
+
+        /// <summary>Runs a call on Visio's own thread, waiting for it there when it comes from another thread.</summary>
+        internal static T Call<T>(Application app, Func<T> call)
+        {
+            if (app == null || !app.visioThread.InvokeRequired) return call();
+            T result = default(T);
+            Exception error = null;
+            app.visioThread.Invoke(new MethodInvoker(delegate { try { result = call(); } catch (Exception e) { error = e; } }));
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+            return result;
+        }
+
+        internal static void Call(Application app, Action call) { Call(app, () => { call(); return 0; }); }
 
         internal int NewDocumentId() { return nextDocumentId++; }
         internal string NewDrawingName() { return "Drawing" + (nextDrawing++).ToString(CultureInfo.InvariantCulture); }
@@ -113,15 +131,15 @@ namespace Microsoft.Office.Interop.Visio
 
         internal Documents(Application app) { this.app = app; }
 
-        public int Count { get { return items.Count; } }
+        public int Count { get { return Application.Call(app, () => items.Count); } }
 
         public Document this[object NameOrIndex]
         {
             get
             {
                 if (!(NameOrIndex is string))
-                    return items[Convert.ToInt32(NameOrIndex, CultureInfo.InvariantCulture) - 1];
-                Document found = items.Find(d => string.Compare(d.Name, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase) == 0);
+                    return Application.Call(app, () => items[Convert.ToInt32(NameOrIndex, CultureInfo.InvariantCulture) - 1]);
+                Document found = Application.Call(app, () => items.Find(d => string.Compare(d.Name, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase) == 0));
                 if (found == null) throw new COMException("Invalid document identifier.");
                 return found;
             }
@@ -129,18 +147,20 @@ namespace Microsoft.Office.Interop.Visio
 
         public Document get_ItemFromID(int nID)
         {
-            Document found = items.Find(d => d.ID == nID);
+            Document found = Application.Call(app, () => items.Find(d => d.ID == nID));
             if (found == null) throw new COMException("Invalid document identifier.");
             return found;
         }
 
-        public IEnumerator GetEnumerator() { return new List<Document>(items).GetEnumerator(); }
+        public IEnumerator GetEnumerator() { return Application.Call(app, () => new List<Document>(items)).GetEnumerator(); }
 
-        public Document Add(string FileName) { return Create(FileName); }
+        public Document Add(string FileName) { return Application.Call(app, () => Create(FileName)); }
 
-        public Document AddEx(string FileName, VisMeasurementSystem MeasurementSystem, int Flags, int LangID) { return Create(FileName); }
+        public Document AddEx(string FileName, VisMeasurementSystem MeasurementSystem, int Flags, int LangID) { return Application.Call(app, () => Create(FileName)); }
 
-        public Document OpenEx(string FileName, short Flags)
+        public Document OpenEx(string FileName, short Flags) { return Application.Call(app, () => Open(FileName)); }
+
+        private Document Open(string FileName)
         {
             if (!File.Exists(FileName)) throw new COMException("File not found.");
             string ext = Path.GetExtension(FileName).ToLowerInvariant();
@@ -225,7 +245,9 @@ namespace Microsoft.Office.Interop.Visio
         public void SetCustomMenus(UIObject MenusObject) { customMenus = MenusObject; }
         public void SetCustomToolbars(UIObject ToolbarsObject) { customToolbars = ToolbarsObject; }
 
-        public void Save()
+        public void Save() { Application.Call(Application, Write); }
+
+        private void Write()
         {
             if (BeforeDocumentSaveOrSaveAs != null) BeforeDocumentSaveOrSaveAs(this);
             using (XmlWriter w = XmlWriter.Create(FullName, new XmlWriterSettings { Indent = true }))
@@ -252,7 +274,9 @@ namespace Microsoft.Office.Interop.Visio
             Save();
         }
 
-        public void Close()
+        public void Close() { Application.Call(Application, CloseNow); }
+
+        private void CloseNow()
         {
             if (QueryCancelDocumentClose != null)
                 foreach (EDocument_QueryCancelDocumentCloseEventHandler h in QueryCancelDocumentClose.GetInvocationList())
@@ -328,11 +352,13 @@ namespace Microsoft.Office.Interop.Visio
 
         internal Pages(Document doc) { this.doc = doc; }
 
-        public int Count { get { return Items.Count; } }
-        public Page this[object Index] { get { return Items[Convert.ToInt32(Index, CultureInfo.InvariantCulture) - 1]; } }
-        public IEnumerator GetEnumerator() { return new List<Page>(Items).GetEnumerator(); }
+        public int Count { get { return Application.Call(doc.Application, () => Items.Count); } }
+        public Page this[object Index] { get { return Application.Call(doc.Application, () => Items[Convert.ToInt32(Index, CultureInfo.InvariantCulture) - 1]); } }
+        public IEnumerator GetEnumerator() { return Application.Call(doc.Application, () => new List<Page>(Items)).GetEnumerator(); }
 
-        public Page Add()
+        public Page Add() { return Application.Call(doc.Application, AddPage); }
+
+        private Page AddPage()
         {
             Page page = new Page(doc, "Page-" + (Items.Count + 1).ToString(CultureInfo.InvariantCulture));
             Items.Add(page);
@@ -349,7 +375,7 @@ namespace Microsoft.Office.Interop.Visio
             Document = doc;
             Name = NameU = name;
             PageSheet = new Shape(doc, this, 0);
-            Shapes = new Shapes();
+            Shapes = new Shapes(doc.Application);
         }
 
         public Document Document { get; private set; }
@@ -361,9 +387,12 @@ namespace Microsoft.Office.Interop.Visio
 
         public Shape Drop(object ObjectToDrop, double xPos, double yPos)
         {
-            Shape shape = Place(ObjectToDrop, xPos, yPos);
-            Document.Application.RaiseShapeAdded(shape);
-            return shape;
+            return Application.Call(Application, () =>
+            {
+                Shape shape = Place(ObjectToDrop, xPos, yPos);
+                Document.Application.RaiseShapeAdded(shape);
+                return shape;
+            });
         }
 
         /// <summary>
@@ -372,6 +401,11 @@ namespace Microsoft.Office.Interop.Visio
         /// label (spaces to '_', other non-alphanumerics dropped).
         /// </summary>
         public Shape DropLinked(object ObjectToDrop, double x, double y, int DataRecordsetID, int DataRowID, bool ApplyDataGraphicAfterLink)
+        {
+            return Application.Call(Application, () => Link(ObjectToDrop, x, y, DataRecordsetID, DataRowID));
+        }
+
+        private Shape Link(object ObjectToDrop, double x, double y, int DataRecordsetID, int DataRowID)
         {
             Shape shape = Place(ObjectToDrop, x, y);
             DataRecordset recordset = null;
@@ -398,27 +432,33 @@ namespace Microsoft.Office.Interop.Visio
 
         public short DropMany(ref Array ObjectsToInstance, ref Array xyArray, out Array IDArray)
         {
-            short[] ids = new short[ObjectsToInstance.Length];
-            for (int i = 0; i < ids.Length; i++)
-                ids[i] = (short)Drop(ObjectsToInstance.GetValue(i), Convert.ToDouble(xyArray.GetValue(2 * i), CultureInfo.InvariantCulture),
-                    Convert.ToDouble(xyArray.GetValue(2 * i + 1), CultureInfo.InvariantCulture)).ID;
+            Array objects = ObjectsToInstance, xy = xyArray;
+            short[] ids = new short[objects.Length];
+            Application.Call(Application, () =>
+            {
+                for (int i = 0; i < ids.Length; i++)
+                    ids[i] = (short)Drop(objects.GetValue(i), Convert.ToDouble(xy.GetValue(2 * i), CultureInfo.InvariantCulture),
+                        Convert.ToDouble(xy.GetValue(2 * i + 1), CultureInfo.InvariantCulture)).ID;
+            });
             IDArray = ids;
             return (short)ids.Length;
         }
 
         public Shape DrawRectangle(double x1, double y1, double x2, double y2)
         {
-            Shape shape = Place(null, (x1 + x2) / 2, (y1 + y2) / 2);
-            shape.get_CellsU("Width").FormulaU = Num(Math.Abs(x2 - x1));
-            shape.get_CellsU("Height").FormulaU = Num(Math.Abs(y2 - y1));
-            Document.Application.RaiseShapeAdded(shape);
-            return shape;
+            return Application.Call(Application, () =>
+            {
+                Shape shape = Place(null, (x1 + x2) / 2, (y1 + y2) / 2);
+                shape.get_CellsU("Width").FormulaU = Num(Math.Abs(x2 - x1));
+                shape.get_CellsU("Height").FormulaU = Num(Math.Abs(y2 - y1));
+                Document.Application.RaiseShapeAdded(shape);
+                return shape;
+            });
         }
 
         public void Delete(short fRenumberPages)
         {
-            if (Document.QueryCancel(null, this)) return;
-            Document.Pages.Items.Remove(this);
+            Application.Call(Application, () => { if (!Document.QueryCancel(null, this)) Document.Pages.Items.Remove(this); });
         }
 
         private Shape Place(object objectToDrop, double x, double y)
@@ -438,21 +478,24 @@ namespace Microsoft.Office.Interop.Visio
 
     public class Shapes : IEnumerable
     {
+        private readonly Application app;
         internal readonly List<Shape> Items = new List<Shape>();
 
-        public int Count { get { return Items.Count; } }
-        public IEnumerator GetEnumerator() { return new List<Shape>(Items).GetEnumerator(); }
+        internal Shapes(Application app) { this.app = app; }
+
+        public int Count { get { return Application.Call(app, () => Items.Count); } }
+        public IEnumerator GetEnumerator() { return Application.Call(app, () => new List<Shape>(Items)).GetEnumerator(); }
 
         public Shape get_ItemU(object NameUIndex)
         {
-            Shape found = Items.Find(s => s.NameU == Convert.ToString(NameUIndex, CultureInfo.InvariantCulture));
+            Shape found = Application.Call(app, () => Items.Find(s => s.NameU == Convert.ToString(NameUIndex, CultureInfo.InvariantCulture)));
             if (found == null) throw new COMException("Object name not found.");
             return found;
         }
 
         public Shape get_ItemFromID16(short nID)
         {
-            Shape found = Items.Find(s => s.ID == nID);
+            Shape found = Application.Call(app, () => Items.Find(s => s.ID == nID));
             if (found == null) throw new COMException("Invalid sheet identifier.");
             return found;
         }
@@ -494,47 +537,53 @@ namespace Microsoft.Office.Interop.Visio
         public CellIndexer CellsU { get { return new CellIndexer(this); } }
         public SrcIndexer CellsSRC { get { return new SrcIndexer(this); } }
 
-        public Cell get_CellsU(string localeIndependentCellName) { return Find(localeIndependentCellName, true); }
-        public short get_CellExistsU(string localeIndependentCellName, short fExistsLocally) { return (short)(Find(localeIndependentCellName, false) != null ? -1 : 0); }
+        internal Application App { get { return Document == null ? null : Document.Application; } }
+
+        public Cell get_CellsU(string localeIndependentCellName) { return Application.Call(App, () => Find(localeIndependentCellName, true)); }
+        public short get_CellExistsU(string localeIndependentCellName, short fExistsLocally) { return (short)(Application.Call(App, () => Find(localeIndependentCellName, false)) != null ? -1 : 0); }
         public short get_CellExists(string localeSpecificCellName, short fExistsLocally) { return get_CellExistsU(localeSpecificCellName, fExistsLocally); }
 
         public short get_SectionExists(short Section, short fExistsLocally)
         {
-            return (short)(sections.Contains(Section) || Rows.Exists(r => r.Section == Section) ? -1 : 0);
+            return Application.Call(App, () => (short)(sections.Contains(Section) || Rows.Exists(r => r.Section == Section) ? -1 : 0));
         }
 
         public short AddSection(short Section)
         {
-            if (!sections.Contains(Section)) sections.Add(Section);
+            Application.Call(App, () => { if (!sections.Contains(Section)) sections.Add(Section); });
             return Section;
         }
 
         public short AddNamedRow(short Section, string RowName, short RowTag)
         {
-            if (Rows.Exists(r => r.Section == Section && r.Name == RowName)) throw new COMException("Row name already exists.");
-            AddSection(Section);
-            Rows.Add(new SheetRow(Section, RowName));
-            return (short)(Rows.FindAll(r => r.Section == Section).Count - 1);
+            return Application.Call(App, () =>
+            {
+                if (Rows.Exists(r => r.Section == Section && r.Name == RowName)) throw new COMException("Row name already exists.");
+                AddSection(Section);
+                Rows.Add(new SheetRow(Section, RowName));
+                return (short)(Rows.FindAll(r => r.Section == Section).Count - 1);
+            });
         }
 
         public short AddRow(short Section, short Row, short RowTag)
         {
-            AddSection(Section);
-            Rows.Add(new SheetRow(Section, null));
-            return (short)(Rows.FindAll(r => r.Section == Section).Count - 1);
+            return Application.Call(App, () =>
+            {
+                AddSection(Section);
+                Rows.Add(new SheetRow(Section, null));
+                return (short)(Rows.FindAll(r => r.Section == Section).Count - 1);
+            });
         }
 
         public void DeleteRow(short Section, short Row)
         {
-            Rows.Remove(Rows.FindAll(r => r.Section == Section)[Row]);
+            Application.Call(App, () => Rows.Remove(Rows.FindAll(r => r.Section == Section)[Row]));
         }
 
         /// <summary>Deletes the shape, unless a QueryCancelSelectionDelete handler cancels it.</summary>
         public void Delete()
         {
-            Selection selection = new Selection(new List<Shape> { this });
-            if (Document.QueryCancel(selection, null)) return;
-            ContainingPage.Shapes.Items.Remove(this);
+            new Selection(new List<Shape> { this }).Delete();
         }
 
         internal Cell Find(string name, bool required)
@@ -637,14 +686,14 @@ namespace Microsoft.Office.Interop.Visio
     {
         private readonly Shape shape;
         internal CellIndexer(Shape shape) { this.shape = shape; }
-        public Cell this[string name] { get { return shape.Find(name, true); } }
+        public Cell this[string name] { get { return Application.Call(shape.App, () => shape.Find(name, true)); } }
     }
 
     public class SrcIndexer
     {
         private readonly Shape shape;
         internal SrcIndexer(Shape shape) { this.shape = shape; }
-        public Cell this[int Section, int Row, int Column] { get { return shape.Src((short)Section, (short)Row, (short)Column); } }
+        public Cell this[int Section, int Row, int Column] { get { return Application.Call(shape.App, () => shape.Src((short)Section, (short)Row, (short)Column)); } }
     }
 
     public class Cell
@@ -672,19 +721,19 @@ namespace Microsoft.Office.Interop.Visio
         }
 
         public Shape Shape { get; private set; }
-        public string FormulaU { get { return formula; } set { formula = value ?? string.Empty; } }
+        public string FormulaU { get { return formula; } set { Application.Call(Shape.App, () => formula = value ?? string.Empty); } }
         public string Formula { get { return FormulaU; } set { FormulaU = value; } }
         public string FormulaForceU { get { return FormulaU; } set { FormulaU = value; } }
 
         public string RowNameU
         {
             get { return row == null ? null : row.Name; }
-            set { row.Name = value; }
+            set { Application.Call(Shape.App, () => row.Name = value); }
         }
 
         public short Row
         {
-            get { return row == null ? (short)0 : (short)Shape.Rows.FindAll(r => r.Section == row.Section).IndexOf(row); }
+            get { return row == null ? (short)0 : Application.Call(Shape.App, () => (short)Shape.Rows.FindAll(r => r.Section == row.Section).IndexOf(row)); }
         }
 
         /// <summary>No formula engine: the stored formula, without its outer quotes.</summary>
@@ -697,7 +746,7 @@ namespace Microsoft.Office.Interop.Visio
         /// <summary>Glues this cell to a cell of another shape: the formula then refers to it.</summary>
         public void GlueTo(Cell CellObject)
         {
-            FormulaU = "PAR(PNT(Sheet." + CellObject.Shape.ID.ToString(CultureInfo.InvariantCulture) + "!" + CellObject.LocalName + "))";
+            FormulaU = "PAR(PNT(Sheet." + CellObject.Shape.ID.ToString(CultureInfo.InvariantCulture) + "!" + Application.Call(Shape.App, () => CellObject.LocalName) + "))";
         }
     }
 
@@ -720,8 +769,12 @@ namespace Microsoft.Office.Interop.Visio
         /// <summary>Deletes the selected shapes, unless a QueryCancelSelectionDelete handler cancels it.</summary>
         public void Delete()
         {
-            if (shapes.Count == 0 || shapes[0].Document.QueryCancel(this, null)) return;
-            foreach (Shape s in shapes) s.ContainingPage.Shapes.Items.Remove(s);
+            if (shapes.Count == 0) return;
+            Application.Call(shapes[0].App, () =>
+            {
+                if (!shapes[0].Document.QueryCancel(this, null))
+                    foreach (Shape s in shapes) s.ContainingPage.Shapes.Items.Remove(s);
+            });
         }
     }
 
@@ -733,18 +786,22 @@ namespace Microsoft.Office.Interop.Visio
 
         internal Windows(Application app, Window parent) { this.app = app; this.parent = parent; }
 
-        public int Count { get { return Items.Count; } }
-        public IEnumerator GetEnumerator() { return new List<Window>(Items).GetEnumerator(); }
+        public int Count { get { return Application.Call(app, () => Items.Count); } }
+        public IEnumerator GetEnumerator() { return Application.Call(app, () => new List<Window>(Items)).GetEnumerator(); }
 
         public Window get_ItemFromID(int nID)
         {
-            Window found = Items.Find(w => w.ID == nID);
-            if (found == null && parent != null && nID == (int)VisWinTypes.visWinIDExternalData)
+            Window found = Application.Call(app, () =>
             {
-                found = new Window(app, parent.Document, (short)VisWindowTypes.visAnchorBarAddon, "External Data", parent);
-                found.ID = nID;
-                Items.Add(found);
-            }
+                Window window = Items.Find(w => w.ID == nID);
+                if (window == null && parent != null && nID == (int)VisWinTypes.visWinIDExternalData)
+                {
+                    window = new Window(app, parent.Document, (short)VisWindowTypes.visAnchorBarAddon, "External Data", parent);
+                    window.ID = nID;
+                    Items.Add(window);
+                }
+                return window;
+            });
             if (found == null) throw new COMException("Invalid window identifier.");
             return found;
         }
@@ -755,7 +812,7 @@ namespace Microsoft.Office.Interop.Visio
         {
             Window window = new Window(app, parent == null ? null : parent.Document, Convert.ToInt16(nType, CultureInfo.InvariantCulture),
                 Convert.ToString(bstrCaption, CultureInfo.InvariantCulture), parent);
-            Items.Add(window);
+            Application.Call(app, () => Items.Add(window));
             return window;
         }
     }
@@ -788,7 +845,7 @@ namespace Microsoft.Office.Interop.Visio
         public Window ParentWindow { get; private set; }
         public Windows Windows { get; private set; }
         public string Caption { get; set; }
-        public Selection Selection { get { return new Selection(new List<Shape>(selected)); } }
+        public Selection Selection { get { return Application.Call(app, () => new Selection(new List<Shape>(selected))); } }
 
         public bool Visible
         {
@@ -796,11 +853,7 @@ namespace Microsoft.Office.Interop.Visio
             set
             {
                 visible = value;
-                if (panel != null)
-                {
-                    if (panel.InvokeRequired) panel.Invoke(new MethodInvoker(() => panel.Visible = value));
-                    else panel.Visible = value;
-                }
+                if (panel != null) Application.Call(app, () => panel.Visible = value);
             }
         }
 
@@ -809,8 +862,11 @@ namespace Microsoft.Office.Interop.Visio
         {
             get
             {
-                if (panel == null) panel = new Panel { Visible = visible, Dock = DockStyle.Fill };
-                return panel.Handle.ToInt32();
+                return Application.Call(app, () =>
+                {
+                    if (panel == null) panel = new Panel { Visible = visible, Dock = DockStyle.Fill };
+                    return panel.Handle.ToInt32();
+                });
             }
         }
 
@@ -821,20 +877,24 @@ namespace Microsoft.Office.Interop.Visio
 
         public void Select(Shape SheetObject, short SelectAction)
         {
-            if (SelectAction == (short)VisSelectArgs.visDeselectAll) selected.Clear();
-            else if (!selected.Contains(SheetObject)) selected.Add(SheetObject);
-            app.RaiseSelectionChanged(this);
+            Application.Call(app, () =>
+            {
+                if (SelectAction == (short)VisSelectArgs.visDeselectAll) selected.Clear();
+                else if (!selected.Contains(SheetObject)) selected.Add(SheetObject);
+                app.RaiseSelectionChanged(this);
+            });
         }
 
         public void DeselectAll()
         {
-            selected.Clear();
-            app.RaiseSelectionChanged(this);
+            Application.Call(app, () => { selected.Clear(); app.RaiseSelectionChanged(this); });
         }
 
-        public void Close()
+        public void Close() { Application.Call(app, CloseNow); }
+
+        private void CloseNow()
         {
-            foreach (Window child in new List<Window>(Windows.Items)) child.Close();
+            foreach (Window child in new List<Window>(Windows.Items)) child.CloseNow();
             if (BeforeWindowClosed != null) BeforeWindowClosed(this);
             (ParentWindow == null ? app.Windows : ParentWindow.Windows).Items.Remove(this);
             if (app.ActiveWindow == this)
@@ -850,16 +910,19 @@ namespace Microsoft.Office.Interop.Visio
 
         internal DataRecordsets(Document doc) { this.doc = doc; }
 
-        public int Count { get { return items.Count; } }
-        public IEnumerator GetEnumerator() { return new List<DataRecordset>(items).GetEnumerator(); }
+        public int Count { get { return Application.Call(doc.Application, () => items.Count); } }
+        public IEnumerator GetEnumerator() { return Application.Call(doc.Application, () => new List<DataRecordset>(items)).GetEnumerator(); }
 
         /// <summary>Adds a recordset from ADO XML persist format (s:AttributeType/rs:name columns, z:row rows).</summary>
         public DataRecordset AddFromXML(string XMLString, int AddOptions, object Name)
         {
-            DataRecordset r = new DataRecordset(doc, nextId++, Convert.ToString(Name, CultureInfo.InvariantCulture));
-            r.RefreshUsingXML(XMLString);
-            items.Add(r);
-            return r;
+            return Application.Call(doc.Application, () =>
+            {
+                DataRecordset r = new DataRecordset(doc, nextId++, Convert.ToString(Name, CultureInfo.InvariantCulture));
+                r.RefreshUsingXML(XMLString);
+                items.Add(r);
+                return r;
+            });
         }
 
         /// <summary>Adds a recordset from an OLE DB connection string and query.</summary>
@@ -869,7 +932,7 @@ namespace Microsoft.Office.Interop.Visio
             table.Locale = CultureInfo.InvariantCulture;
             using (System.Data.OleDb.OleDbDataAdapter adapter = new System.Data.OleDb.OleDbDataAdapter(CommandString, Convert.ToString(ConnectionIDOrString, CultureInfo.InvariantCulture)))
                 adapter.Fill(table);
-            DataRecordset r = new DataRecordset(doc, nextId++, Convert.ToString(Name, CultureInfo.InvariantCulture));
+            DataRecordset r = new DataRecordset(doc, Application.Call(doc.Application, () => nextId++), Convert.ToString(Name, CultureInfo.InvariantCulture));
             foreach (System.Data.DataColumn c in table.Columns) r.Columns.Add(c.ColumnName);
             foreach (System.Data.DataRow dr in table.Rows)
             {
@@ -877,7 +940,7 @@ namespace Microsoft.Office.Interop.Visio
                 foreach (System.Data.DataColumn c in table.Columns) row[c.ColumnName] = Convert.ToString(dr[c], CultureInfo.InvariantCulture);
                 r.Data.Add(row);
             }
-            items.Add(r);
+            Application.Call(doc.Application, () => items.Add(r));
             return r;
         }
 
@@ -896,7 +959,9 @@ namespace Microsoft.Office.Interop.Visio
         public string Name { get; set; }
         public string DataAsXML { get; private set; }
 
-        public void RefreshUsingXML(string NewDataAsXML)
+        public void RefreshUsingXML(string NewDataAsXML) { Application.Call(doc.Application, () => Refresh(NewDataAsXML)); }
+
+        private void Refresh(string NewDataAsXML)
         {
             XmlDocument xml = new XmlDocument();
             xml.LoadXml(NewDataAsXML);
@@ -927,15 +992,14 @@ namespace Microsoft.Office.Interop.Visio
         /// <summary>Row IDs run from 1 in the order of the data; the criteria are not evaluated.</summary>
         public Array GetDataRowIDs(string CriteriaString)
         {
-            int[] ids = new int[Data.Count];
+            int[] ids = new int[Application.Call(doc.Application, () => Data.Count)];
             for (int i = 0; i < ids.Length; i++) ids[i] = i + 1;
             return ids;
         }
 
         public void Delete()
         {
-            doc.RaiseRecordsetDelete(this);
-            doc.DataRecordsets.Remove(this);
+            Application.Call(doc.Application, () => { doc.RaiseRecordsetDelete(this); doc.DataRecordsets.Remove(this); });
         }
 
         internal Dictionary<string, string> Row(int id)

@@ -195,9 +195,10 @@ namespace VisioHost
                 {
                     Form form = (Form)Control.FromHandle(new IntPtr(w.WindowHandle32)).Controls[0];
                     GroupBox box = new GroupBox { Width = 390, Height = form is SoftwareAssessment.VisioManager.FormStatus ? 140 : form is SoftwareAssessment.FormFindBy ? 470 : 210 };
-                    Control content = Control.FromHandle(new IntPtr(w.WindowHandle32));
-                    box.Controls.Add(content);
+                    // The frame goes in first: a hidden pane put into a frame that has no window yet stays
+                    // outside it under Mono, where nothing of it shows.
                     panes.Controls.Add(box);
+                    box.Controls.Add(Control.FromHandle(new IntPtr(w.WindowHandle32)));
                     shownPanes[w] = box;
                 }
                 shownPanes[w].Text = w.Caption;

@@ -141,14 +141,21 @@ namespace SoftwareAssessmentTests
         public void StatusMonitorTogglesThePaneAndClosingItUnchecksTheItem()
         {
             using (VisioSession visio = new VisioSession())
+            using (Form host = new VisioHost.HostForm(visio.App))
             {
+                host.Show();
                 Visio.Document drawing = visio.NewDrawing();
                 SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                VisioSession.Pump(() => false, 1000);
                 Assert.False(document.StatusWindow.Visible);
 
                 visio.Click(drawing, "Software Assessment Health Monitor");
                 Assert.True(document.StatusWindow.Visible);
                 Assert.Equal(-1, visio.MenuItem(drawing, "Software Assessment Health Monitor").State);
+                VisioSession.Pump(() => false, 1000);
+                Form pane = document.StatusWindow.FormToShow;
+                Control frame = pane.Parent.Parent;
+                Assert.True(frame.RectangleToScreen(frame.ClientRectangle).Contains(pane.RectangleToScreen(pane.ClientRectangle)));
 
                 document.StatusWindow.VisioWindow.Close();
                 Assert.Equal(0, visio.MenuItem(drawing, "Software Assessment Health Monitor").State);

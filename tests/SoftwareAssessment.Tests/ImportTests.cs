@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using SoftwareAssessment.UIManager;
 using SoftwareAssessment.UtilityManager;
@@ -46,9 +47,13 @@ namespace SoftwareAssessmentTests
                 Visio.Document drawing = visio.NewDrawing();
                 SoftwareAssessment.Document document = VisioSession.Attached(drawing);
                 visio.Dialogs.Answer = form => WizardFinished(form, "SRV-APP01", "PC-SALES01", "GHOST", "SRV-DB02", "PC-DEV02");
+                List<Thread> addedOn = new List<Thread>();
+                visio.App.ShapeAdded += shape => addedOn.Add(Thread.CurrentThread);
 
                 visio.Click(drawing, "Import Data");
                 VisioSession.Pump(() => Status(document).Any(line => line.Contains("Completed")));
+                // Visio runs the diagram thread's calls on its own thread and raises their events there.
+                Assert.All(addedOn, thread => Assert.Same(Thread.CurrentThread, thread));
 
                 Assert.Equal(new[] { "Server1", "Client1" }, drawing.Pages.Cast<Visio.Page>().Select(p => p.NameU));
                 Assert.Equal(new[] { "SRV-APP01", "SRV-DB02" }, drawing.Pages[1].Shapes.Cast<Visio.Shape>().Where(s => s.Master != null && s.Master.NameU == "Server").Select(s => s.get_CellsU("Prop.NetworkName").get_ResultStrU(0)));
@@ -65,6 +70,30 @@ namespace SoftwareAssessmentTests
                 Assert.Contains("Failed to create the health snapshot.", status);
                 Assert.Equal("{0} diagram Completed", status.Last());
                 Assert.False(document.DiagramGenerationOn);
+            }
+        }
+
+        [Fact]
+        public void ImportOnADrawingThatHoldsADiagramDrawsInANewDrawing()
+        {
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing = visio.NewDrawing();
+                SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                visio.Dialogs.Answer = form => WizardFinished(form, "PC-SALES01");
+                visio.Click(drawing, "Import Data");
+                VisioSession.Pump(() => Status(document).Any(line => line.Contains("Completed")));
+
+                visio.Dialogs.Answer = form => WizardFinished(form, "SRV-APP01", "PC-DEV02");
+                visio.Click(drawing, "Import Data");
+                VisioSession.Pump(() => visio.App.Documents.Count == 3 && Status(VisioSession.Attached(visio.App.Documents[3])).Any(line => line.Contains("Completed")));
+
+                Visio.Document second = visio.App.Documents[3];
+                Assert.Equal(new[] { "Server1", "Client1" }, second.Pages.Cast<Visio.Page>().Select(p => p.NameU));
+                Assert.NotNull(Machine(second.Pages[2], "PC-DEV02"));
+                Assert.Equal(2, second.DataRecordsets.Count);
+                Assert.Equal("{0} diagram Completed", Status(VisioSession.Attached(second)).Last());
+                Assert.Equal(new[] { "Client1" }, drawing.Pages.Cast<Visio.Page>().Select(p => p.NameU));
             }
         }
 
