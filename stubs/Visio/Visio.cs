@@ -4,7 +4,8 @@
 // outer quotes. Events are raised synchronously where Visio raises them. As in Visio, a call from
 // another thread (the add-in's diagram thread) runs on Visio's own thread, the one that made the
 // Application, one call at a time, and raises its events there. Documents are read and
-// written in this stand-in's own small XML format (document sheet and masters), not in Visio's.
+// written in this stand-in's own small XML format (document sheet, masters, pages with their shapes,
+// and data recordsets with the XML they were made from), not in Visio's.
 // Only the members that the add-in and the stand-in host call.
 using System;
 using System.Collections;
@@ -186,7 +187,7 @@ namespace Microsoft.Office.Interop.Visio
             items.Add(doc);
             if (doc.Type == VisDocumentTypes.visTypeDrawing)
             {
-                doc.Pages.Add();
+                if (doc.Pages.Items.Count == 0) doc.Pages.Add();
                 Window window = new Window(app, doc, (short)VisWindowTypes.visDrawing, doc.Name, null);
                 window.Page = doc.Pages[1];
                 app.Windows.Items.Add(window);
@@ -253,12 +254,27 @@ namespace Microsoft.Office.Interop.Visio
             using (XmlWriter w = XmlWriter.Create(FullName, new XmlWriterSettings { Indent = true }))
             {
                 w.WriteStartElement("VisioDocument");
-                DocumentSheet.WriteRows(w);
+                DocumentSheet.WriteSheet(w);
                 foreach (Master m in Masters)
                 {
                     w.WriteStartElement("Master");
                     w.WriteAttributeString("Name", m.NameU);
-                    m.Sheet.WriteRows(w);
+                    m.Sheet.WriteSheet(w);
+                    w.WriteEndElement();
+                }
+                foreach (Page page in Pages.Items)
+                {
+                    w.WriteStartElement("Page");
+                    w.WriteAttributeString("Name", page.NameU);
+                    page.PageSheet.WriteSheet(w);
+                    foreach (Shape shape in page.Shapes.Items) shape.Write(w);
+                    w.WriteEndElement();
+                }
+                foreach (DataRecordset r in DataRecordsets)
+                {
+                    w.WriteStartElement("DataRecordset");
+                    w.WriteAttributeString("Name", r.Name);
+                    w.WriteString(r.DataAsXML);
                     w.WriteEndElement();
                 }
                 w.WriteEndElement();
@@ -290,13 +306,27 @@ namespace Microsoft.Office.Interop.Visio
         {
             XmlDocument xml = new XmlDocument();
             xml.Load(file);
-            DocumentSheet.ReadRows(xml.DocumentElement);
+            DocumentSheet.ReadSheet(xml.DocumentElement);
             foreach (XmlElement m in xml.DocumentElement.SelectNodes("Master"))
+                MasterNamed(m.GetAttribute("Name")).Sheet.ReadSheet(m);
+            foreach (XmlElement p in xml.DocumentElement.SelectNodes("Page"))
             {
-                Master master = new Master(m.GetAttribute("Name"));
-                master.Sheet.ReadRows(m);
-                Masters.Items.Add(master);
+                Page page = new Page(this, p.GetAttribute("Name"));
+                page.PageSheet.ReadSheet(p);
+                foreach (XmlElement shape in p.SelectNodes("Shape")) page.Read(shape);
+                Pages.Items.Add(page);
             }
+            foreach (XmlElement r in xml.DocumentElement.SelectNodes("DataRecordset"))
+                DataRecordsets.AddFromXML(r.InnerText, 0, r.GetAttribute("Name"));
+        }
+
+        /// <summary>The master of this name in the document's stencil, added there when it is not yet.</summary>
+        internal Master MasterNamed(string name)
+        {
+            if (name.Length == 0) return null;
+            Master master = Masters.Items.Find(m => m.NameU == name);
+            if (master == null) Masters.Items.Add(master = new Master(name));
+            return master;
         }
 
         internal bool QueryCancel(Selection selection, Page page)
@@ -473,6 +503,19 @@ namespace Microsoft.Office.Interop.Visio
             return shape;
         }
 
+        /// <summary>Adds a shape as Shape.Write wrote it.</summary>
+        internal void Read(XmlElement e)
+        {
+            Shape shape = new Shape(Document, this, int.Parse(e.GetAttribute("ID"), CultureInfo.InvariantCulture));
+            shape.NameU = e.GetAttribute("NameU");
+            shape.Master = Document.MasterNamed(e.GetAttribute("Master"));
+            shape.DataGraphic = Document.MasterNamed(e.GetAttribute("DataGraphic"));
+            shape.Text = e.GetAttribute("Text");
+            shape.ReadSheet(e);
+            Shapes.Items.Add(shape);
+            nextShapeId = Math.Max(nextShapeId, shape.ID + 1);
+        }
+
         internal static string Num(double value) { return value.ToString(CultureInfo.InvariantCulture); }
     }
 
@@ -527,7 +570,7 @@ namespace Microsoft.Office.Interop.Visio
         public string NameU { get; set; }
         public Document Document { get; private set; }
         public Page ContainingPage { get; private set; }
-        public Master Master { get; private set; }
+        public Master Master { get; internal set; }
         public Master DataGraphic { get; set; }
         public string Text { get; set; }
         public string LineStyle { get; set; }
@@ -637,25 +680,45 @@ namespace Microsoft.Office.Interop.Visio
             return null;
         }
 
-        internal void WriteRows(XmlWriter w)
+        /// <summary>Writes the shape: its master, data graphic, text and cells.</summary>
+        internal void Write(XmlWriter w)
+        {
+            w.WriteStartElement("Shape");
+            w.WriteAttributeString("ID", ID.ToString(CultureInfo.InvariantCulture));
+            w.WriteAttributeString("NameU", NameU);
+            w.WriteAttributeString("Master", Master == null ? string.Empty : Master.NameU);
+            w.WriteAttributeString("DataGraphic", DataGraphic == null ? string.Empty : DataGraphic.NameU);
+            w.WriteAttributeString("Text", Text);
+            WriteSheet(w);
+            w.WriteEndElement();
+        }
+
+        /// <summary>Writes the rows with their cells, then the cells outside rows.</summary>
+        internal void WriteSheet(XmlWriter w)
         {
             foreach (SheetRow row in Rows)
             {
                 w.WriteStartElement("Row");
                 w.WriteAttributeString("Section", row.Section.ToString(CultureInfo.InvariantCulture));
                 w.WriteAttributeString("Name", row.Name);
-                foreach (KeyValuePair<string, Cell> c in row.Cells)
-                {
-                    w.WriteStartElement("Cell");
-                    w.WriteAttributeString("Name", c.Key);
-                    w.WriteAttributeString("Formula", c.Value.FormulaU);
-                    w.WriteEndElement();
-                }
+                WriteCells(w, row.Cells);
+                w.WriteEndElement();
+            }
+            WriteCells(w, cells);
+        }
+
+        private static void WriteCells(XmlWriter w, Dictionary<string, Cell> cells)
+        {
+            foreach (KeyValuePair<string, Cell> c in cells)
+            {
+                w.WriteStartElement("Cell");
+                w.WriteAttributeString("Name", c.Key);
+                w.WriteAttributeString("Formula", c.Value.FormulaU);
                 w.WriteEndElement();
             }
         }
 
-        internal void ReadRows(XmlElement parent)
+        internal void ReadSheet(XmlElement parent)
         {
             foreach (XmlElement r in parent.SelectNodes("Row"))
             {
@@ -663,6 +726,7 @@ namespace Microsoft.Office.Interop.Visio
                 foreach (XmlElement c in r.SelectNodes("Cell")) row.Cell(this, c.GetAttribute("Name")).FormulaU = c.GetAttribute("Formula");
                 Rows.Add(row);
             }
+            foreach (XmlElement c in parent.SelectNodes("Cell")) Find(c.GetAttribute("Name"), true).FormulaU = c.GetAttribute("Formula");
         }
     }
 

@@ -2,7 +2,8 @@
 // Application, loads the add-in through IDTExtensibility2, opens the stencil, creates a drawing from
 // the add-in's template and shows the drawing window: the add-in's menu and toolbar (a click queues
 // the marker event), the pages and their shapes (a click selects the shape), the page drawn plainly,
-// the docked add-on panes, and buttons to drop a Server or Client shape, save and close.
+// the docked add-on panes, and buttons to drop a Server or Client shape, open a saved drawing, save
+// and close.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -53,6 +54,11 @@ namespace VisioHost
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34 };
             AddButton(buttons, "Drop Server", delegate { Drop(SoftwareAssessment.UtilityManager.Global.ServerMasterName); });
             AddButton(buttons, "Drop Client", delegate { Drop(SoftwareAssessment.UtilityManager.Global.ClientMasterName); });
+            AddButton(buttons, "Open drawing", delegate
+            {
+                using (OpenFileDialog dialog = new OpenFileDialog { InitialDirectory = Path.GetTempPath(), Filter = "Drawings (*.vsd)|*.vsd" })
+                    if (dialog.ShowDialog(this) == DialogResult.OK) visio.Documents.OpenEx(dialog.FileName, 0);
+            });
             AddButton(buttons, "Save", delegate
             {
                 Visio.Document doc = Drawing();

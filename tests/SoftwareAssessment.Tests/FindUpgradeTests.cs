@@ -71,6 +71,34 @@ namespace SoftwareAssessmentTests
         }
 
         [Fact]
+        public void SavedDiagramOpensWithoutTheWizardAndFindListsItsMachines()
+        {
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing;
+                Imported(visio, out drawing);
+                string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vsd");
+                drawing.SaveAs(file);
+                drawing.Close();
+                int dialogs = visio.Dialogs.Seen.Count;
+
+                Visio.Document reopened = visio.App.Documents.OpenEx(file, 0);
+                File.Delete(file);
+
+                SoftwareAssessment.Document document = VisioSession.Attached(reopened);
+                Assert.Equal(dialogs, visio.Dialogs.Seen.Count);
+                Assert.Equal(new[] { "Server1", "Client1" }, reopened.Pages.Cast<Visio.Page>().Select(p => p.NameU));
+                Assert.Equal("Server", ImportTests.Machine(reopened.Pages[1], "SRV-DB02").Master.NameU);
+                Assert.Equal(2, document.ServerDR.GetDataRowIDs("").Length);
+                Assert.Single(document.ClientDR.GetDataRowIDs(""));
+                visio.Click(reopened, "Check for Software Assessment Updates");
+                TreeView tree = Control<TreeView>(document.UpgradeWindow.FormToShow, "treeViewFind");
+                Assert.Equal(3, tree.Nodes["Operating System"].Nodes.Count);
+                Assert.NotNull(tree.Nodes["Operating System"].Nodes["Microsoft Windows XP Professional"]);
+            }
+        }
+
+        [Fact]
         public void UpgradeScoresEachMachineAgainstTheChosenVersionAndOpensTheReport()
         {
             using (VisioSession visio = new VisioSession())
