@@ -145,10 +145,9 @@ namespace SoftwareAssessment
                     }
 
                     wmiClassMach = "Win32_Product";
-                    // The vendor test is appended after the OR chain without parentheses, so WQL
-                    // precedence decides what it binds to. An empty clause passes "" and the query
-                    // has no filter.
-                    whereClause = strBuilderWhere.Length == 0 ? "" : strBuilderWhere.Append(" and Vendor='Microsoft Corporation'").ToString() ;
+                    // The OR chain is put in parentheses, so the vendor test applies to every name.
+                    // An empty clause passes "" and the query has no filter.
+                    whereClause = strBuilderWhere.Length == 0 ? "" : strBuilderWhere.Insert(0, "(").Append(") and Vendor='Microsoft Corporation'").ToString() ;
                     wmiQueryMach = WmiManager.CreateWmiQuery(wmiClassMach, whereClause, "Name");
                     wmiAppQueries.Add(wmiQueryMach);
                 }
@@ -277,10 +276,10 @@ namespace SoftwareAssessment
                         {
                             tempFreeDisk = Convert.ToInt64(spaceCollection[i], System.Globalization.CultureInfo.InvariantCulture) / conversion;
 
-                            // The comparison is strict, so on a tie the earlier drive is kept. If
-                            // every drive reports under 1 GiB, retValue stays the whole joined
-                            // DeviceID string.
-                            if (tempFreeDisk > maxFreeDisk)
+                            // The comparison is strict, so on a tie the earlier drive is kept.
+                            // While retValue still holds the whole joined DeviceID string, the
+                            // drive is taken even when it reports under 1 GiB.
+                            if (tempFreeDisk > maxFreeDisk || retValue.IndexOf(';') >= 0)
                             {
                                 maxFreeDisk = tempFreeDisk;
                                 retValue = diskCollection[i].ToString();
@@ -492,10 +491,8 @@ namespace SoftwareAssessment
                             // Can return null on a thread abort, which makes the indexer below
                             // throw.
                             machinerow = GetMachineDetailsUsingWMI(machine);
-                            // Case-insensitive comparison, while the row-creation choice in
-                            // GetMachineDetailsUsingWMI is case-sensitive. A row may therefore
-                            // come from one table and be added to the other, which works only
-                            // because both tables share one schema.
+                            // Case-insensitive comparison, the same one that chose the table
+                            // the row was created from in GetMachineDetailsUsingWMI.
                             if (string.Compare(machinerow[Global.MachineType].ToString(), Global.ServerMasterName, true, CultureInfo.InvariantCulture) == 0)
                                 ServerDetailsTable.Rows.Add(machinerow);
                             else
@@ -584,7 +581,7 @@ namespace SoftwareAssessment
                     string osBit = windowsmgmtData.Contains("AddressWidth") ? GetHashValue(windowsmgmtData["AddressWidth"]) : na;
                     string machineType = GetMachineType( osCaption, osBit); // Server Or Client
                     
-                    if (string.Compare(machineType, Global.ServerMasterName) == 0)
+                    if (string.Compare(machineType, Global.ServerMasterName, true, CultureInfo.InvariantCulture) == 0)
                     {
                         dataRow = ServerDetailsTable.NewRow();
                     }

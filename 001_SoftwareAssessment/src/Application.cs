@@ -98,9 +98,8 @@ namespace SoftwareAssessment
                     return;
                 }
                 
-                // The lookup matches on the Visio document name, not on the unique ID used as the
-                // table key, so two open documents with the same name resolve to whichever entry
-                // is enumerated first.
+                // The lookup matches on the Visio document's full name, which tells apart two open
+                // documents with the same file name in different folders.
                 Document document = GetDocumentObject(visioDocument);
                 if (document != null)
                 {
@@ -205,7 +204,7 @@ namespace SoftwareAssessment
                 // method then returns null; callers must handle null.
                 foreach (Document document in addinDocuments.Values)
                 {
-                    if (string.Compare(visioDocument.Name, document.VisioDocument.Name) == 0)
+                    if (string.Compare(visioDocument.FullName, document.VisioDocument.FullName) == 0)
                     {
                         return document;
                     }

@@ -71,8 +71,11 @@ namespace SoftwareAssessment
         /// <param name="custom">Custom data should reference an array with s zero-based element.</param>
         public void OnDisconnection(ext_DisconnectMode RemoveMode, ref Array custom)
         {
-            // Throws NullReferenceException if construction failed during OnConnection.
-            addinVisioApp.DeleteVisioEvents();
+            // Nothing to release if construction failed during OnConnection.
+            if (addinVisioApp != null)
+            {
+                addinVisioApp.DeleteVisioEvents();
+            }
         }
         /// <summary>
         /// Implements the OnAddInsUpdate method of the IDTExtensibility2 interface.

@@ -84,12 +84,13 @@ namespace SoftwareAssessment
                     try
                     {
                         // The flag is raised only around this add-in's own document creation,
-                        // before AddEx runs.
+                        // before AddEx runs, and lowered again if AddEx fails.
                         Global.InternalDocOpen = true;
                         destDocument = (Microsoft.Office.Interop.Visio.Document)Application.VisioApp.Documents.AddEx(SoftwareAssessment.UtilityManager.Global.SoftwareAssessmentTemplate, Microsoft.Office.Interop.Visio.VisMeasurementSystem.visMSUS, 0, 0);
                     }
                     catch (System.Runtime.InteropServices.COMException)
                     {
+                        Global.InternalDocOpen = false;
                         System.Globalization.CultureInfo currCulture = System.Globalization.CultureInfo.CurrentCulture;
 
                         System.Windows.Forms.MessageBox.Show(string.Format(currCulture, Global.GetResourceString("MessageFileNotFound"), Global.SoftwareAssessmentTemplate), Global.GetResourceString("MessageBoxCaption"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.ServiceNotification);
@@ -218,7 +219,7 @@ namespace SoftwareAssessment
 
                 VisioManager.VisioFunctions.ShowExternalDataWindow(tempAddinDocument.VisioWindow);
 
-                System.Array machineArrServers = tempAddinDocument.ServerDR.GetDataRowIDs(string.Empty);
+                System.Array machineArrServers = tempAddinDocument.ServerDR != null ? tempAddinDocument.ServerDR.GetDataRowIDs(string.Empty) : null;
                 if ((machineArrServers != null) && (machineArrServers.Length > 0))
                 {
                     vsoPage = tempAddinDocument.VisioDocument.Pages[1];
@@ -226,7 +227,7 @@ namespace SoftwareAssessment
                     tempAddinDocument.DiagramGeneratorObj.CreateDiagram(tempAddinDocument.VisioDocument, vsoPage, SoftwareAssessment.UtilityManager.Global.ServerMasterName, machineArrServers, SoftwareAssessment.UtilityManager.Global.ServerDataRecordSetName);
                 }
 
-                System.Array machineArrClients = tempAddinDocument.ClientDR.GetDataRowIDs(string.Empty);
+                System.Array machineArrClients = tempAddinDocument.ClientDR != null ? tempAddinDocument.ClientDR.GetDataRowIDs(string.Empty) : null;
                 if ((machineArrClients != null) && (machineArrClients.Length > 0))
                 {
                     // Clients share page 1 when there were no servers, and get a new page after
@@ -292,6 +293,7 @@ namespace SoftwareAssessment
 		{
             Master vsoImagesMaster = null;
             Master vsoEthernetMaster = null;
+            int currAppUndoScopeID = 0;
 
             try
             {
@@ -301,9 +303,9 @@ namespace SoftwareAssessment
                 }
 
                 // Begin an undo scope for the whole diagram.
-                int currAppUndoScopeID = Application.VisioApp.BeginUndoScope(masterName + " Diagram");
+                currAppUndoScopeID = Application.VisioApp.BeginUndoScope(masterName + " Diagram");
                 // Begin and end of the undo scope are paired, so all pages of one diagram undo as
-                // a single step. The early returns below leave before EndUndoScope.
+                // a single step. The scope is ended in the finally block, on every way out.
                 Microsoft.Office.Interop.Visio.Document currAppDoc = currDoc;
 
                 //Get the masters required for drawing the shapes.
@@ -441,7 +443,6 @@ namespace SoftwareAssessment
                         System.Windows.Forms.Application.DoEvents();
                     }
                 }
-                Application.VisioApp.EndUndoScope(currAppUndoScopeID, true);
             }
             catch (System.Threading.ThreadAbortException)
             {
@@ -455,6 +456,13 @@ namespace SoftwareAssessment
             catch (System.Exception ex)
             {
                 throw new VisioManager.VisioException("Create Diagram", ex);
+            }
+            finally
+            {
+                if (currAppUndoScopeID != 0)
+                {
+                    Application.VisioApp.EndUndoScope(currAppUndoScopeID, true);
+                }
             }
         }
 

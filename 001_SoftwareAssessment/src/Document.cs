@@ -1161,6 +1161,7 @@ namespace SoftwareAssessment
 
                 StreamReader streamReader = new StreamReader(Global.HtmlReportTemplate);
                 StringBuilder builder = new StringBuilder(streamReader.ReadToEnd());
+                streamReader.Close();
 
                 StringBuilder report = builder;
 
@@ -1229,12 +1230,13 @@ namespace SoftwareAssessment
                             }
 
                             break;
-                        // Scores outside the three known values leave the score image token in
-                        // place.
+                        // Scores outside the three known values, like a missing image, leave
+                        // the score image blank.
                         default:
                             // Blank if not applicable
                             break;
                     }
+                    report.Replace(labelScore, string.Empty);
 
                     // Set Applications for each row
                     report.Replace(labelApplications, WebUtility.HtmlEncode(stringTokens[1]));
@@ -1264,7 +1266,6 @@ namespace SoftwareAssessment
 
                 // Replace place holder for next row with empty
                 report = report.Replace(addData, string.Empty);
-                streamReader.Close();
 
                 // Save file in temporary location
                 fileName = Environment.GetEnvironmentVariable("temp") + "\\" +

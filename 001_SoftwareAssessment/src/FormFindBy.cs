@@ -73,6 +73,8 @@ namespace SoftwareAssessment
 			{
 				components.Dispose();
 			}
+			if( disposing && arrowImg != null ) arrowImg.Dispose();
+			if( disposing && disabledArrowImg != null ) disabledArrowImg.Dispose();
 			base.Dispose( disposing );
 		}
 
@@ -481,9 +483,11 @@ namespace SoftwareAssessment
 				}
 			
 				// In Upgrade mode only one version per application type may be checked, so every
-				// catalogue node under the same type, and its ancestors, is cleared first.
+				// catalogue node under the same type, and its ancestors, is cleared first, and so
+				// is the type's entry in upgradeTable; a checked leaf is added back below.
 				if(this.rbUpgrade.Checked)
 				{		
+					if(!rbChangeOccured) this.upgradeTable.Remove(softwareName);
 					foreach (string key in this.softwareList.Keys)
 					{
 						// The trailing backslash keeps a type name from matching a longer type

@@ -155,8 +155,15 @@ namespace SoftwareAssessmentTests
                 visio.Click(drawing, "Check for Software Assessment Updates");
                 Form pane = document.UpgradeWindow.FormToShow;
                 Control<RadioButton>(pane, "rbUpgrade").Checked = true;
-                Control<TreeView>(pane, "treeViewUpgrade").Nodes.Cast<TreeNode>().Single(n => n.Text == "Office Suite").Nodes[0].Checked = true;
+                TreeNode sql = Control<TreeView>(pane, "treeViewUpgrade").Nodes.Cast<TreeNode>().Single(n => n.Text == "Database Server");
+                sql.Nodes[1].Nodes[0].Checked = true;
+                // Checking the other bit type clears the version, and the upgrade has nothing to run.
+                sql.Nodes[0].Checked = true;
+                Assert.False(sql.Nodes[1].Nodes[0].Checked);
+                ClickLink(pane);
+                Assert.Contains("Please select an option before proceeding.", visio.Dialogs.All);
 
+                sql.Nodes[1].Nodes[0].Checked = true;
                 ClickLink(pane);
 
                 Assert.Contains("The Software Assessment solution has not been initialized.", visio.Dialogs.All);

@@ -63,6 +63,8 @@ namespace SoftwareAssessmentTests
                 Assert.Equal("100", server.get_CellsU("Prop._VisDM_Free_Disk_Spacein_GB").get_ResultStrU(0));
                 Assert.Equal("Microsoft SQL Server 2005", server.get_CellsU("Prop.DatabaseServer").get_ResultStrU(0));
                 Assert.Equal("Microsoft Office Professional 2007", server.get_CellsU("Prop.OfficeSuite").get_ResultStrU(0));
+                // Only Microsoft's products count, whichever configured name they match.
+                Assert.Equal("N.A", Machine(drawing.Pages[2], "PC-SALES01").get_CellsU("Prop.DatabaseServer").get_ResultStrU(0));
                 Assert.Equal(3, drawing.Pages[2].Shapes.Cast<Visio.Shape>().Count(s => s.Master != null && s.Master.NameU == "Client"));
                 Assert.Equal("N.A", Machine(drawing.Pages[2], "GHOST").get_CellsU("Prop.OperatingSystem").get_ResultStrU(0));
                 Assert.Equal(2, drawing.DataRecordsets.Count);
@@ -94,6 +96,80 @@ namespace SoftwareAssessmentTests
                 Assert.Equal(2, second.DataRecordsets.Count);
                 Assert.Equal("{0} diagram Completed", Status(VisioSession.Attached(second)).Last());
                 Assert.Equal(new[] { "Client1" }, drawing.Pages.Cast<Visio.Page>().Select(p => p.NameU));
+            }
+        }
+
+        [Fact]
+        public void ServerTypeInTheConfigurationCountsWhateverItsCase()
+        {
+            string config = System.IO.File.ReadAllText(Global.ConfigFile);
+            try
+            {
+                System.IO.File.WriteAllText(Global.ConfigFile, config.Replace("Type=\"Server\"", "Type=\"server\""));
+                using (VisioSession visio = new VisioSession())
+                {
+                    Visio.Document drawing = visio.NewDrawing();
+                    SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                    visio.Dialogs.Answer = form => WizardFinished(form, "SRV-APP01", "PC-DEV02");
+
+                    visio.Click(drawing, "Import Data");
+                    VisioSession.Pump(() => !document.DiagramGenerationOn && Status(document).Count > 1);
+
+                    Assert.Equal("{0} diagram Completed", Status(document).Last());
+                    Assert.Equal(new[] { "Server1", "Client1" }, drawing.Pages.Cast<Visio.Page>().Select(p => p.NameU));
+                    Assert.Equal("Server", Machine(drawing.Pages[1], "SRV-APP01").Master.NameU);
+                }
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(Global.ConfigFile, config);
+            }
+        }
+
+        [Fact]
+        public void ImportOfNoMachinesCompletesWithoutAnError()
+        {
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing = visio.NewDrawing();
+                SoftwareAssessment.Document document = VisioSession.Attached(drawing);
+                visio.Dialogs.Answer = form => WizardFinished(form);
+
+                visio.Click(drawing, "Import Data");
+                VisioSession.Pump(() => !document.DiagramGenerationOn && Status(document).Count > 1);
+
+                Assert.Equal("{0} diagram Completed", Status(document).Last());
+                Assert.DoesNotContain("An unknown Software Assessment exception", visio.Dialogs.All);
+                Assert.Equal(0, drawing.Pages[1].Shapes.Count);
+            }
+        }
+
+        [Fact]
+        public void MissingTemplateIsReportedAndLaterDrawingsStillOpenTheWizard()
+        {
+            string template = Global.SoftwareAssessmentTemplate;
+            using (VisioSession visio = new VisioSession())
+            {
+                Visio.Document drawing = visio.NewDrawing();
+                visio.Drop("Server", 1, 1);
+                visio.Dialogs.Answer = form => WizardFinished(form, "PC-SALES01");
+                try
+                {
+                    Global.SoftwareAssessmentTemplate = template + ".missing";
+                    visio.Click(drawing, "Import Data");
+                    VisioSession.Pump(() => visio.Dialogs.All.Contains("Could not access the remote computer."));
+                }
+                finally
+                {
+                    Global.SoftwareAssessmentTemplate = template;
+                }
+                Assert.Contains("Could not access the remote computer.", visio.Dialogs.All);
+                Assert.Equal(2, visio.App.Documents.Count);
+
+                int wizards = 0;
+                visio.Dialogs.Answer = form => { if (form is BaseWizardForm) wizards++; return DialogResult.Cancel; };
+                visio.NewDrawing();
+                Assert.Equal(1, wizards);
             }
         }
 
