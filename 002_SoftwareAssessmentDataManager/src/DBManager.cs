@@ -337,6 +337,8 @@ namespace SoftwareAssessment.DataManager
                         }
                     }
                 }
+                // The last batch needs no GO line after it.
+                arlSqlCommands.Add(sb.ToString());
                 return arlSqlCommands;
             }
             catch (System.Threading.ThreadAbortException)

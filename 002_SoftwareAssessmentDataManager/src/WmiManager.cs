@@ -6,6 +6,7 @@ using System.Management;
 using System.Globalization;
 using SoftwareAssessment;
 using System.Threading;
+using System.Runtime.CompilerServices;
 
 namespace SoftwareAssessment.DataManager
 {
@@ -193,6 +194,8 @@ namespace SoftwareAssessment.DataManager
         /// <param name="scope">The scope in which to execute the query.</param>
         /// <param name="wmiQueries">Queries to be executed to get the values.</param>
         /// <returns></returns>
+        // One call at a time, because its worker threads share the static table and scope below.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static Hashtable GetHostData(ManagementScope scope, ArrayList wmiQueries)
         {
             //For all the queries that need to be executed
@@ -259,7 +262,10 @@ namespace SoftwareAssessment.DataManager
                                                          + ";"+ pd.Value;
                         }
                     }
+                    m.Dispose();
                 }
+                queryCollection.Dispose();
+                searcher.Dispose();
 
             }
             catch

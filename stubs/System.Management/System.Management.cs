@@ -73,7 +73,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly ManagementScope scope;
         private readonly ObjectQuery query;
@@ -117,6 +117,8 @@ namespace System.Management
             return new ManagementObjectCollection(result);
         }
 
+        public void Dispose() { }
+
         private static object ReadValue(XmlElement property)
         {
             string text = property.GetAttribute("Value");
@@ -136,18 +138,20 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> items;
         internal ManagementObjectCollection(List<ManagementObject> items) { this.items = items; }
         public int Count { get { return items.Count; } }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
+        public void Dispose() { }
     }
 
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         internal ManagementObject(List<PropertyData> properties) { Properties = new PropertyDataCollection(properties); }
         public PropertyDataCollection Properties { get; private set; }
+        public void Dispose() { }
     }
 
     public class PropertyDataCollection : IEnumerable

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Management;
+using System.Threading;
 using System.Xml;
 using SoftwareAssessment.DataManager;
 using SoftwareAssessment.UtilityManager;
@@ -113,6 +114,25 @@ namespace SoftwareAssessmentTests
             Assert.Equal("21474836480;107374182400;", data["FreeSpace"]);
             Assert.Equal("Microsoft(R) Windows(R) Server 2003, Enterprise Edition", data["Caption"]);
             Assert.Empty(WmiManager.GetHostData(scope, null));
+        }
+
+        [Fact]
+        public void HostDataOfTwoHostsAskedAtOnceStaysApart()
+        {
+            string reason = string.Empty;
+            ArrayList query = new ArrayList { WmiManager.CreateWmiQuery("Win32_OperatingSystem", null, "Caption") };
+            ManagementScope[] scopes = { WmiManager.GetWmiScope("SRV-APP01", "admin", "secret", ref reason), WmiManager.GetWmiScope("PC-DEV02", ref reason) };
+            object[] expected = scopes.Select(scope => WmiManager.GetHostData(scope, query)["Caption"]).ToArray();
+            int wrong = 0;
+            Thread[] threads = scopes.Select((scope, i) => new Thread(() =>
+            {
+                for (int n = 0; n < 50; n++)
+                    if (!Equals(WmiManager.GetHostData(scope, query)["Caption"], expected[i])) Interlocked.Increment(ref wrong);
+            })).ToArray();
+            foreach (Thread thread in threads) thread.Start();
+            foreach (Thread thread in threads) thread.Join();
+
+            Assert.Equal(0, wrong);
         }
 
         [Fact]
