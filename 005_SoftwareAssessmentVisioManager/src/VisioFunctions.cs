@@ -717,16 +717,21 @@ namespace SoftwareAssessment.VisioManager
 					return null;
 				}
 
-				// The recordset created above is replaced by this result. On failure the error is
-				// only written to debug output, and an empty string is returned.
+				// The recordset created above is replaced by this result. A failure is written to
+				// debug output and thrown to the caller.
 				recordSet = VisioFunctions.ConvertToAdoRecordset(sourceDataTable);
 
 				recordSet.Save(xmlStream, ADODB.PersistFormatEnum.adPersistXML);
 				xmlStr = xmlStream.ReadText(xmlStream.Size);
 			}
+			catch (VisioException ex)
+			{
+				throw new VisioException("Convert To Ado Recordset Xml", ex.InnerException);
+			}
 			catch (Exception ex)
 			{
 				Debug.WriteLine(ex.Message);
+				throw new VisioException("Convert To Ado Recordset Xml", ex);
 			}
 
 			return xmlStr;
@@ -801,6 +806,7 @@ namespace SoftwareAssessment.VisioManager
 			catch (Exception ex)
 			{
 				Debug.WriteLine(ex.Message);
+				throw new VisioException("Convert To Ado Recordset", ex);
 			}
 
 			return conversionRecordset;
