@@ -163,14 +163,16 @@ namespace SoftwareAssessment.UtilityManager
       public static bool ExcelInstalled()
       {
          const string KeyPath = @"SOFTWARE\Microsoft\Office\12.0\Excel";
-         // This opens the local machine's registry through the remote-registry API. Only the
-         // Office 12.0 Excel key is checked, so other Excel versions return false.
-         RegistryKey keyMachine = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, Environment.MachineName);
+         // This opens the local machine's registry directly, so the remote-registry service is
+         // not needed. Only the Office 12.0 Excel key is checked, so other Excel versions return
+         // false.
+         RegistryKey keyMachine = Registry.LocalMachine;
          RegistryKey regKey = keyMachine.OpenSubKey(KeyPath);
          if (regKey == null)
          {
             return false;
          }
+         regKey.Close();
          return true;
       }
       #endregion
@@ -244,9 +246,7 @@ namespace SoftwareAssessment.UtilityManager
          }
          catch (Exception ex)
          {
-            // Only the inner exception is kept here, so it may be null and the original error is
-            // lost.
-            throw new VisioException("Get Excel Sheets Name", ex.InnerException);
+            throw new VisioException("Get Excel Sheets Name", ex);
          }
          finally
          {
@@ -299,7 +299,7 @@ namespace SoftwareAssessment.UtilityManager
          }
          catch (Exception ex)
          {
-            throw new VisioException("Get Excel Columns Name", ex.InnerException);
+            throw new VisioException("Get Excel Columns Name", ex);
          }
          finally
          {

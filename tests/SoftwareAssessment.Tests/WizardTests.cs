@@ -9,7 +9,7 @@ namespace SoftwareAssessmentTests
 {
     public class WizardTests
     {
-        /// <summary>Stands where FormSelectSource stands, for the Excel check that Mono cannot make.</summary>
+        /// <summary>Stands where FormSelectSource stands, for the Excel check that fails here.</summary>
         private class SourcePage : WizardPage
         {
             public SourcePage() { Name = "FormSelectSource"; }
@@ -29,7 +29,7 @@ namespace SoftwareAssessmentTests
         }
 
         [Fact]
-        public void WizardOpensOnTheSourcePageAndKeepsItWhenTheExcelCheckFails()
+        public void WizardOpensOnTheSourcePageAndKeepsItWhenExcelIsNotInstalled()
         {
             using (Dialogs dialogs = new Dialogs())
             using (BaseWizardForm wizard = new BaseWizardForm())
@@ -42,7 +42,8 @@ namespace SoftwareAssessmentTests
                 Click(wizard, "&Next >");
 
                 Assert.Equal("FormSelectSource", wizard.ActivePage.Name);
-                Assert.Contains("Software Assessment Exception Message", dialogs.All);
+                Assert.Contains("Import not supported on non Microsoft Office Excel installed machines", dialogs.All);
+                Assert.DoesNotContain("An unknown Software Assessment exception", dialogs.All);
             }
         }
 
