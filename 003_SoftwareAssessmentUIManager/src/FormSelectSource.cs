@@ -260,9 +260,9 @@ namespace SoftwareAssessment.UIManager
 		
 							ColumnNames = ExcelManager.GetColumnNamesFromExcel(SheetName);
 							ColumnNames1 = ExcelManager.GetColumnNamesFromExcel(SheetName1);
-							// Both sheets must fail for the check to stop here: if either one
-							// yields thirteen or more columns the queries are still built.
-							if(ColumnNames.Length < 13 && ColumnNames1.Length < 13)
+							// Both sheets must have thirteen columns or more; if either one has
+							// fewer, the check stops here.
+							if(ColumnNames.Length < 13 || ColumnNames1.Length < 13)
 							{
 								MessageBox.Show(Global.GetResourceString("ExcelColumnInformation_Text"), Global.GetResourceString("MessageBoxCaption"), MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
 								return("FormSelectSource");
