@@ -306,7 +306,6 @@ namespace SoftwareAssessment
                 currAppUndoScopeID = Application.VisioApp.BeginUndoScope(masterName + " Diagram");
                 // Begin and end of the undo scope are paired, so all pages of one diagram undo as
                 // a single step. The scope is ended in the finally block, on every way out.
-                Microsoft.Office.Interop.Visio.Document currAppDoc = currDoc;
 
                 //Get the masters required for drawing the shapes.
                 //NOTE: In case the stencil or the master was not found a message is shown
@@ -380,7 +379,7 @@ namespace SoftwareAssessment
                         if (pageIndex != 0)
                         {
                             //Add subsequent pages only
-                            vsoPage = currAppDoc.Pages.Add();
+                            vsoPage = currDoc.Pages.Add();
                         }
 
                         //NameU (Universal Name) should be used to guarantee a unique name.
@@ -604,7 +603,6 @@ namespace SoftwareAssessment
             // own width, one point per row, dropping by spacingForY each row. Example: width 4.0
             // gives 3.4, then 2.2, then 1.0.
             double ethernetX = ethernetWidth - 0.6;
-            int shapeInlastRow;
             int cnt = 0;
             Microsoft.Office.Interop.Visio.Shape currentConnector = null;
 
@@ -616,10 +614,9 @@ namespace SoftwareAssessment
                     currentConnector = vsoPage.Shapes.get_ItemFromID16(currentId);
                     if (cnt == idConnectorArray.Length - 1)
                     {
-                        shapeInlastRow = machineCntLastRow;
                         // Only the last row ends above its last machine. Example: 2 machines give
                         // 1 * 2.04 + 0.8 = 2.84.
-                        endX = (shapeInlastRow - 1) * spacingForX + 0.8;
+                        endX = (machineCntLastRow - 1) * spacingForX + 0.8;
                     }
                     else
                     {
@@ -689,7 +686,7 @@ namespace SoftwareAssessment
                     {
                         // Each drop links the new shape to one data row, using the recordset's ID
                         // and the row ID.
-                        currentShape = vsoPage.DropLinked(shapeMaster, x1, y1, objDataRecordset.ID, (int)currentId, false );
+                        currentShape = vsoPage.DropLinked(shapeMaster, x1, y1, objDataRecordset.ID, currentId, false );
                     }
                     else
                     {

@@ -131,10 +131,7 @@ namespace SoftwareAssessment
         {
             get
             {
-                if (this.visioDocument != null)
-                    return this.visioDocument;
-                else
-                    return null;
+                return this.visioDocument;
             }
         }
 
@@ -159,7 +156,7 @@ namespace SoftwareAssessment
                 {
                     // These are passed to ShowWindow by ref as objects, as its signature requires.
                     object paramWindowState = (VisWindowStates)201326604;
-                    object paramWinType = (VisWinTypes)10;
+                    object paramWinType = VisWinTypes.visAnchorBarAddon;
 
                     if (upgradeDlg == null)
                     {
@@ -221,7 +218,7 @@ namespace SoftwareAssessment
                 try
                 {
                     object paramWindowState = (VisWindowStates)1032;
-                    object paramWinType = (VisWinTypes)10;
+                    object paramWinType = VisWinTypes.visAnchorBarAddon;
 
                     // The form outlives its pane, so the Cancel handler is attached only once.
                     if (statusDlg == null)
@@ -277,7 +274,7 @@ namespace SoftwareAssessment
                 try
                 {
                     object paramWindowState = (VisWindowStates)1032;
-                    object paramWinType = (VisWinTypes)10;
+                    object paramWinType = VisWinTypes.visAnchorBarAddon;
 
                     if (m_reportDlg == null)
                     {
@@ -1160,10 +1157,8 @@ namespace SoftwareAssessment
                 }
 
                 StreamReader streamReader = new StreamReader(Global.HtmlReportTemplate);
-                StringBuilder builder = new StringBuilder(streamReader.ReadToEnd());
+                StringBuilder report = new StringBuilder(streamReader.ReadToEnd());
                 streamReader.Close();
-
-                StringBuilder report = builder;
 
                 // Replace all the tokens with shape property values
                 for (int i = 0; i < dataTable.Columns.Count; i++)
@@ -1196,8 +1191,7 @@ namespace SoftwareAssessment
                     if (stringTokens.Length < 4)
                         return string.Empty;
 
-                    StringBuilder temp = new StringBuilder();
-                    temp.Append(string.Empty);
+                    StringBuilder recommendations = new StringBuilder();
 
                     // Each application row swaps the single placeholder comment for a fresh row
                     // template. Because that template ends with the same placeholder, there is
@@ -1249,17 +1243,17 @@ namespace SoftwareAssessment
                     {
                         // The first recommendation is written bare and each later one is wrapped
                         // in <p>. For example, "Update;Reboot" becomes "Update<p>Reboot</p>".
-                        if (temp.Length == 0)
+                        if (recommendations.Length == 0)
                         {
-                            temp.Append(WebUtility.HtmlEncode(stringTokens[i]));
+                            recommendations.Append(WebUtility.HtmlEncode(stringTokens[i]));
                         }
                         else
                         {
-                            temp.Append("<p>" + WebUtility.HtmlEncode(stringTokens[i]) + "</p>");
+                            recommendations.Append("<p>" + WebUtility.HtmlEncode(stringTokens[i]) + "</p>");
                         }
                     }
 
-                    report.Replace(labelRecommendation, temp.ToString());
+                    report.Replace(labelRecommendation, recommendations.ToString());
 
                     index = index + 1;
                 }

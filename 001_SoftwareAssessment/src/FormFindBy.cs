@@ -11,7 +11,6 @@ namespace SoftwareAssessment
 	using System.Windows.Forms;
 	using System.Xml;
 
-	using MC = SoftwareAssessment.UtilityManager;
 	using Visio = Microsoft.Office.Interop.Visio;
     using SoftwareAssessment.VisioManager;
 	using SoftwareAssessment.UtilityManager;
@@ -636,9 +635,9 @@ namespace SoftwareAssessment
 				StringBuilder result = new StringBuilder();	
 				// Builds the shape property name from the configured processor type with spaces
 				// made underscores and parentheses removed, e.g. "X (Y)" gives Prop._VisDM_X_Y.
-				string ProcessorTypeProp = "Prop._VisDM_" + Global.ProcessorType.Replace(' ','_');
-                ProcessorTypeProp = ProcessorTypeProp.Replace("(", string.Empty);
-                ProcessorTypeProp = ProcessorTypeProp.Replace(")", string.Empty);
+				string processorTypeProp = "Prop._VisDM_" + Global.ProcessorType.Replace(' ','_');
+                processorTypeProp = processorTypeProp.Replace("(", string.Empty);
+                processorTypeProp = processorTypeProp.Replace(")", string.Empty);
 
 				string formulaPart = string.Empty;
 			
@@ -683,13 +682,13 @@ namespace SoftwareAssessment
                     }
                     if (string.IsNullOrEmpty(formulaPart))
                     {
-                        formulaPart = GetMachineFormula(ProcessorTypeProp, processorTypeValue, propName, propValue);
+                        formulaPart = GetMachineFormula(processorTypeProp, processorTypeValue, propName, propValue);
                     }
                     else
                     {
                         // Each further selection is nested inside a new AND, so a shape must match
                         // every chosen value.
-                        formulaPart = "AND(" + formulaPart + "," + GetMachineFormula(ProcessorTypeProp, processorTypeValue, propName, propValue) + ")";
+                        formulaPart = "AND(" + formulaPart + "," + GetMachineFormula(processorTypeProp, processorTypeValue, propName, propValue) + ")";
                     }
                 }
                 // The outer quotes make the formula a quoted string when written as a document
@@ -796,11 +795,11 @@ namespace SoftwareAssessment
 			{
 				// Cleared first because this runs on load and on every switch back to Find mode.
 				this.treeViewFind.Nodes.Clear();
-                if (MC.Global.AppDataTable != null)
+                if (Global.AppDataTable != null)
                 {
                     // ToTable with true returns distinct ApplicationType values, so each type is
                     // looked up once per shape.
-                    appNameTable = MC.Global.AppDataTable.DefaultView.ToTable(true, new string[] { "ApplicationType" });
+                    appNameTable = Global.AppDataTable.DefaultView.ToTable(true, new string[] { "ApplicationType" });
                 }
 				foreach(Visio.Page visPage in this._visioDoc.Pages)
 				{
@@ -877,7 +876,7 @@ namespace SoftwareAssessment
 		#endregion
 
 		#region Data Members
-		private const short DocumentPropertyType = 242;
+		private const short DocumentPropertyType = (short)Visio.VisSectionIndices.visSectionUser;
 		private TreeView treeViewUpgrade;
 
 		/// <summary>

@@ -1,6 +1,6 @@
 using System;
 using SoftwareAssessment.UtilityManager;
-using MSDN = Microsoft.Office.Interop.Visio;
+using Visio = Microsoft.Office.Interop.Visio;
 
 namespace SoftwareAssessment
 {
@@ -66,7 +66,7 @@ namespace SoftwareAssessment
 		/// for the addin. Here the Menu and Toolbar are built.
 		/// </summary>
 		/// <param name="visioDocument">param visioDocument</param>
-		public void BuildUI(MSDN.Document visioDocument)
+		public void BuildUI(Visio.Document visioDocument)
 		{
 			// Get the user interface objects from the resource but defined in 
 			// the UI builder class. This is done so that the user interface
