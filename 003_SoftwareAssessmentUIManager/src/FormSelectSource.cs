@@ -44,9 +44,7 @@ namespace SoftwareAssessment.UIManager
 
 		protected override bool OnSetActive()
 		{
-			bool hr = false;
-			hr = base.OnSetActive ();
-			if(!hr) 
+			if(!base.OnSetActive()) 
 			{
 				return false; 
 			}
@@ -246,8 +244,8 @@ namespace SoftwareAssessment.UIManager
 						return("FormSelectSource");
 					}
 
-					string SheetName = "";
-					string SheetName1 = "";
+					string sheetQuery = "";
+					string sheetQuery1 = "";
 					if(Global.ExcelSheetsName != null)
 					{
 						// Only a workbook with exactly twelve sheets is accepted; any other count
@@ -255,11 +253,11 @@ namespace SoftwareAssessment.UIManager
 						// count must be at least eight.
 						if(SheetNames.Length == 12)
 						{
-							SheetName = "SELECT * FROM [" + SheetNames[0] + "]";
-							SheetName1 = "SELECT * FROM [" + SheetNames[7] + "]";
+							sheetQuery = "SELECT * FROM [" + SheetNames[0] + "]";
+							sheetQuery1 = "SELECT * FROM [" + SheetNames[7] + "]";
 		
-							ColumnNames = ExcelManager.GetColumnNamesFromExcel(SheetName);
-							ColumnNames1 = ExcelManager.GetColumnNamesFromExcel(SheetName1);
+							ColumnNames = ExcelManager.GetColumnNamesFromExcel(sheetQuery);
+							ColumnNames1 = ExcelManager.GetColumnNamesFromExcel(sheetQuery1);
 							// Both sheets must have thirteen columns or more; if either one has
 							// fewer, the check stops here.
 							if(ColumnNames.Length < 13 || ColumnNames1.Length < 13)
@@ -373,7 +371,7 @@ namespace SoftwareAssessment.UIManager
 
 		#endregion code
 		
-		private void                                InitializeComponent()
+		private void InitializeComponent()
 		{
 			this.rbSources1 = new System.Windows.Forms.RadioButton();
 			this.lblDescHead = new System.Windows.Forms.Label();

@@ -32,7 +32,7 @@ namespace SoftwareAssessment.UtilityManager
       #region Import From Excel
       public static ArrayList ImportFromExcel(string excelFile)
       {
-         string ConString = null;
+         string connectionString = null;
          DataTable recordSet = new DataTable();
 
           recordSet.Locale = CultureInfo.InstalledUICulture;
@@ -54,7 +54,7 @@ namespace SoftwareAssessment.UtilityManager
                {
                   // HDR=YES makes the first row the column names, and IMEX=1 reads mixed-type
                   // columns as text. Mode=Read opens the workbook read-only.
-                  ConString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + excelFile + ";Mode=Read;" +
+                  connectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + excelFile + ";Mode=Read;" +
                               "Extended Properties=\"HDR=YES;IMEX=1;MaxScanRows=0;Excel 12.0;\";" +
                               "Jet OLEDB:Engine Type=35;";
                }
@@ -66,7 +66,7 @@ namespace SoftwareAssessment.UtilityManager
                   return null;
                }
 
-               excelConnection = new OleDbConnection(ConString);
+               excelConnection = new OleDbConnection(connectionString);
                excelConnection.Open();
 
                // Get the name of the first worksheet:
@@ -91,7 +91,7 @@ namespace SoftwareAssessment.UtilityManager
                // throws. That exception is wrapped in a VisioException by the general catch.
                string firstSheetName = excelSheets[0];
 
-               OleDbDataAdapter dAdapter = new OleDbDataAdapter(string.Format(CultureInfo.InvariantCulture, "Select * from [{0}]", firstSheetName), ConString);
+               OleDbDataAdapter dAdapter = new OleDbDataAdapter(string.Format(CultureInfo.InvariantCulture, "Select * from [{0}]", firstSheetName), connectionString);
                dAdapter.Fill(recordSet);
 
                foreach (DataColumn dc in recordSet.Columns)
@@ -186,7 +186,7 @@ namespace SoftwareAssessment.UtilityManager
          // value is expected to end with a path separator, because EXCEL.EXE is appended directly.
          RegistryKey excelRegistryKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Office\12.0\Excel\InstallRoot");
          if (excelRegistryKey != null)
-            proc.StartInfo.FileName = (excelRegistryKey.GetValue("Path").ToString() + @"EXCEL.EXE");
+            proc.StartInfo.FileName = (excelRegistryKey.GetValue(Global.Paths).ToString() + Global.ExcelExe);
          // The file name is quoted so that paths containing spaces stay one argument.
          proc.StartInfo.Arguments = "\"" + fileName + "\"";
          proc.Start();
@@ -199,7 +199,7 @@ namespace SoftwareAssessment.UtilityManager
 
       #endregion
 
-      #region GetExcelSheerNames
+      #region GetExcelSheetNames
       public static string[] GetExcelSheetNames(string excelFile)
       {
          DataTable dbSchema = null;
@@ -283,13 +283,10 @@ namespace SoftwareAssessment.UtilityManager
 
             string[] colArray = new string[recordSet.Columns.Count];
             int i = 0;
-            int j = 0;
-            // The indexes i and j always move together, so this copies every column name in order.
-            while (i < recordSet.Columns.Count && j < recordSet.Columns.Count)
+            while (i < recordSet.Columns.Count)
             {
-               colArray[j] = recordSet.Columns[i].ColumnName;
+               colArray[i] = recordSet.Columns[i].ColumnName;
                i = i + 1;
-               j = j + 1;
             }
             return colArray;
          }

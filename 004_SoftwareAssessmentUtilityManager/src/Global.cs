@@ -821,23 +821,17 @@ namespace SoftwareAssessment.UtilityManager
 		public static string GetOpsDBConnectionString()
 		{
 			string connectionString = "";
-			bool flag = false;
 			// Only null or empty names count as unset. Whitespace is not trimmed, so a name made
 			// of spaces still builds a string.
-			flag = ((ServerName == null || ServerName == "") || (OpsDBName == null || OpsDBName =="" ) );
-
-			if (flag)
+			if ((ServerName == null || ServerName == "") || (OpsDBName == null || OpsDBName =="" ))
 			{
 				return string.Empty;
 			}
 			else
 			{
-				// flag is reused with the opposite meaning, and true now means a SQL login. With
-				// Windows authentication, ServerName "srv" and OpsDBName "ops" give "Data
+				// With Windows authentication, ServerName "srv" and OpsDBName "ops" give "Data
 				// Source=srv;Initial Catalog=ops;Integrated Security=SSPI".
-				flag = !(WindowsAuthentication);
-
-				if (!flag)
+				if (WindowsAuthentication)
 				{ 						
 					connectionString = "Data Source=" + ServerName + ";Initial Catalog=" + OpsDBName + ";Integrated Security=SSPI";						
 				}				
@@ -861,21 +855,16 @@ namespace SoftwareAssessment.UtilityManager
 		{
 			string connectionString = "";
 
-			bool flag = false;
 			// This follows the same rules as GetOpsDBConnectionString but uses the reporting
 			// server and database. The authentication choice and the credentials are shared with
 			// the operations database.
-			flag = ((ReportServerName == null || ReportServerName == "") || (OpsReportingDBName == null || OpsReportingDBName =="" ) );
-
-			if (flag)
+			if ((ReportServerName == null || ReportServerName == "") || (OpsReportingDBName == null || OpsReportingDBName =="" ))
 			{
 				return string.Empty;
 			}
 			else
 			{
-				flag = !(WindowsAuthentication);
-
-				if (!flag)
+				if (WindowsAuthentication)
 				{ 						
 					connectionString = "Data Source=" + ReportServerName + ";Initial Catalog=" + OpsReportingDBName + ";Integrated Security=SSPI";						
 				}				
