@@ -530,7 +530,7 @@ namespace SoftwareAssessment
             long conversionValue = 1024 * 1024; // For memory retrieved in bytes
             string maximumFreeSpace = string.Empty;
             double physicalMemory = 0;
-            bool authenticationType = Global.WindowsAuthentication;
+            bool windowsAuthentication = Global.WindowsAuthentication;
             string na = Global.NA;
             Hashtable windowsmgmtData = new Hashtable();
             DataRow dataRow;
@@ -560,7 +560,7 @@ namespace SoftwareAssessment
                 windowsmgmtData.Clear();
 
                 //Gets the WMI Scope Object
-                if (authenticationType)
+                if (windowsAuthentication)
                 {
                     scope = WmiManager.GetWmiScope(machineName, ref responseStatusText);
                 }

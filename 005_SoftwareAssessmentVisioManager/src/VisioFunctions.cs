@@ -190,10 +190,7 @@ namespace SoftwareAssessment.VisioManager
 		{
 			if (visioWindow != null)
 			{
-				// The window-type constant is converted to Int16 and then widened to Int32 to call
-				// get_ItemFromID.
-				visioWindow.Windows.get_ItemFromID((Int32) Convert.ToInt16(Microsoft.Office.Interop.Visio.VisWinTypes.visWinIDExternalData,
-				                                   CultureInfo.InvariantCulture)).Visible = true;
+				visioWindow.Windows.get_ItemFromID((int)Microsoft.Office.Interop.Visio.VisWinTypes.visWinIDExternalData).Visible = true;
 			}
 		}
 
@@ -351,8 +348,7 @@ namespace SoftwareAssessment.VisioManager
 				nsmgr.AddNamespace(s, sNamespaceURI);
 
 				// Pattern of Xpath to traverse the template XML Doc.
-				string dataXpath;
-				dataXpath = string.Format(CultureInfo.CurrentCulture, "//rs:data");
+				string dataXpath = "//rs:data";
 
 				XmlNodeList dataNodeList;
 				dataNodeList = visioXmlDoc.SelectNodes(dataXpath, nsmgr);
@@ -783,7 +779,7 @@ namespace SoftwareAssessment.VisioManager
 
 				// Open the empty recordset
 				conversionRecordset.Open(Type.Missing, Type.Missing,
-					ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, (int)0);
+					ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, 0);
 
 				// Load recordset with Data from the source table
 				foreach(DataRow conversionRow in sourceDataTable.Rows) 

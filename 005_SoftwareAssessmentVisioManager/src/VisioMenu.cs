@@ -258,8 +258,7 @@ namespace SoftwareAssessment.VisioManager {
                 }
 
                 MenuSets visioMenuSets = uiObject.MenuSets;
-                short index = (short)VisUIObjSets.visUIObjSetDrawing;
-                MenuSet visioMenuSet = visioMenuSets.get_ItemAtID((int)index);
+                MenuSet visioMenuSet = visioMenuSets.get_ItemAtID((int)VisUIObjSets.visUIObjSetDrawing);
 
                 Menus visioMenus = visioMenuSet.Menus;
                 // The new menu is inserted before the last menu of the drawing-window menu set.

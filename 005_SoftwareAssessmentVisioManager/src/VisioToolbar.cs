@@ -333,10 +333,9 @@ namespace SoftwareAssessment.VisioManager
                 }
 
                 ToolbarSets toolbarSets = uiObject.ToolbarSets;
-                short toolBarSetID = (short)VisUIObjSets.visUIObjSetDrawing;
 
                 // The new toolbar always goes into the drawing-window toolbar set.
-                ToolbarSet toolbarSet = toolbarSets.get_ItemAtID((int)toolBarSetID);
+                ToolbarSet toolbarSet = toolbarSets.get_ItemAtID((int)VisUIObjSets.visUIObjSetDrawing);
 
                 Toolbars toolbars = toolbarSet.Toolbars;
 
