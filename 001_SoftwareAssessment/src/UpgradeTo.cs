@@ -51,11 +51,8 @@ namespace SoftwareAssessment
             {
                 int appColumnNumber = 0;
                 StringBuilder sbMeetingRecommendedRequirements = new StringBuilder();
-                sbMeetingRecommendedRequirements.Append(string.Empty);
                 StringBuilder sbMeetingMinimumRequirements = new StringBuilder();
-                sbMeetingMinimumRequirements.Append(string.Empty);
                 StringBuilder sbMeetingBelowMinimumRequirements = new StringBuilder();
-                sbMeetingBelowMinimumRequirements.Append(string.Empty);
 
                 // Validate the parameters
                 if (shape == null)
